@@ -1,0 +1,14 @@
+using System.Runtime.InteropServices;
+
+namespace NETWORKLIST
+{
+    /// <summary>
+    /// Flag values combine bitwise: IPv4 states use the low bytes and IPv6 states the 0x100 to
+    /// 0x400 bits.
+    /// </summary>
+    [TypeIdentifier("dcb00d01-570f-4a9b-8d69-199fdba5723b", "NETWORKLIST.NLM_CONNECTIVITY")]
+    public enum NLM_CONNECTIVITY
+    {
+        NLM_CONNECTIVITY_DISCONNECTED = 0x0, NLM_CONNECTIVITY_IPV4_NOTRAFFIC = 0x1, NLM_CONNECTIVITY_IPV6_NOTRAFFIC = 0x2, NLM_CONNECTIVITY_IPV4_SUBNET = 0x10, NLM_CONNECTIVITY_IPV4_LOCALNETWORK = 0x20, NLM_CONNECTIVITY_IPV4_INTERNET = 0x40, NLM_CONNECTIVITY_IPV6_SUBNET = 0x100, NLM_CONNECTIVITY_IPV6_LOCALNETWORK = 0x200,  NLM_CONNECTIVITY_IPV6_INTERNET = 0x400
+    }
+}

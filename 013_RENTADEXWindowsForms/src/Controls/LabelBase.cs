@@ -1,0 +1,9 @@
+namespace RENTADEX.Windows.Forms.Controls {
+	
+	/// <summary>
+	/// Base class for the configurable labels.
+	/// </summary>
+	public class LabelBase : System.Windows.Forms.Label
+	{
+	}
+}
