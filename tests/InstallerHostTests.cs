@@ -1,0 +1,67 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.ServiceModel;
+using LANTARIAInstallerHost;
+using Microsoft.Win32;
+using Xunit;
+
+namespace DeviceManagement.Tests
+{
+    public class InstallerHostTests
+    {
+        /// <summary>Starts the installer host as its README command does and stops it with ENTER.</summary>
+        internal sealed class HostProcess : IDisposable
+        {
+            private readonly Process process;
+
+            public HostProcess()
+            {
+                var exe = typeof(RegistryService).Assembly.Location;
+                var info = new ProcessStartInfo("mono", "\"" + exe + "\"")
+                {
+                    UseShellExecute = false,
+                    RedirectStandardInput = true,
+                    RedirectStandardOutput = true,
+                    WorkingDirectory = Path.GetDirectoryName(exe)
+                };
+                process = Process.Start(info);
+                string line;
+                while ((line = process.StandardOutput.ReadLine()) != null && line != "The service is ready.") { }
+                Assert.Equal("The service is ready.", line);
+            }
+
+            public void Dispose()
+            {
+                process.StandardInput.WriteLine();
+                if (!process.WaitForExit(10000)) process.Kill();
+            }
+        }
+
+        private static IRegistryService Channel()
+        {
+            var factory = new ChannelFactory<IRegistryService>(new BasicHttpBinding());
+            return factory.CreateChannel(new EndpointAddress("http://localhost:8524/RegistryService"));
+        }
+
+        [Fact]
+        public void RegistryValueIsSetReadAndDeletedThroughTheHost()
+        {
+            using (new HostProcess())
+            {
+                var client = Channel();
+                client.SetValue(@"hklm\Software\DeviceManagementTests\Installer\Culture", "en-US", RegistryValueKind.String);
+                Assert.Equal("en-US", client.GetValue(@"hklm\Software\DeviceManagementTests\Installer\Culture"));
+
+                Assert.True(client.DeleteRegistry(@"Software\DeviceManagementTests\Installer"));
+                Assert.Null(client.GetValue(@"hklm\Software\DeviceManagementTests\Installer\Culture"));
+                Assert.False(client.DeleteRegistry(@"Software\DeviceManagementTests\Installer"));
+
+                // The host opens only the hklm and hklu hives; the long names give no value.
+                client.SetValue(@"hklm\Software\DeviceManagementTests\Installer\Culture", "de-DE", RegistryValueKind.String);
+                Assert.Null(client.GetValue(@"localmachine\Software\DeviceManagementTests\Installer\Culture"));
+                client.DeleteRegistry(@"Software\DeviceManagementTests\Installer");
+            }
+        }
+    }
+}
