@@ -9,6 +9,7 @@ using LANNEVAN.ProxyUtility;
 using BitsDownloadMgr.Interop;
 using System.Configuration;
 using RENTADEX.Logging;
+using EventLogger = RENTADEX.Logging.EventLogger;
 using RENTADEX.Configuration;
 using NextGenDMClientWebSvc.BitsClasses;
 

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Xml;
 using RENTADEX.Configuration;
 using RENTADEX.Logging;
-using S2.Utility;
+using RENTADEX.Utility;
 using NextGenDMClientWebSvc.GeneralWCFService;
 using ProcessApps;
 using System.Management;

@@ -60,7 +60,7 @@ namespace NextGenDMClientWebSvc
                 string reg = RENTADEX.Configuration.AppSettingsBase.RegistryRootLM;
                 string assetId = "";
                 string progId = "";
-                object oVal = S2.Utility.RegistryHelper.GetValue(reg + "\\OEProgramGUID");
+                object oVal = RENTADEX.Utility.RegistryHelper.GetValue(reg + "\\OEProgramGUID");
                 // If the program GUID is missing, this runs the signed config app once to import
                 // registry keys and then reads the value again.
                 if(oVal != null)
@@ -91,7 +91,7 @@ namespace NextGenDMClientWebSvc
                                     // the second read can still find no value.
                                     eventsProcess.WaitForExit(3000);
                                 }
-                                oVal = S2.Utility.RegistryHelper.GetValue(reg + "\\OEProgramGUID");
+                                oVal = RENTADEX.Utility.RegistryHelper.GetValue(reg + "\\OEProgramGUID");
                                 if (oVal != null)
                                     progId = oVal.ToString();
                             }
@@ -110,7 +110,7 @@ namespace NextGenDMClientWebSvc
                         EventLogger.WriteError(new LogMessage() { Message = $"Missing: File is not physically present: {progName}" });
                     }
                 }
-                oVal = S2.Utility.RegistryHelper.GetValue(reg + "\\OEAssetGUID");
+                oVal = RENTADEX.Utility.RegistryHelper.GetValue(reg + "\\OEAssetGUID");
                 if (oVal != null)
                     assetId = oVal.ToString();
                 else
@@ -129,11 +129,11 @@ namespace NextGenDMClientWebSvc
                     EventLogger.WriteError(new LogMessage() { Message = "NodeID is missing or incorrect format" });
 
 
-                updateMachine.InstalledPath = S2.Utility.SystemInfo.GetInstalledFolder();
+                updateMachine.InstalledPath = RENTADEX.Utility.SystemInfo.GetInstalledFolder();
                 updateMachine.SoftwareVersion = WebSvcConfigHelper.RentadexDmVersion;
-                updateMachine.MachineName = S2.Utility.SystemInfo.GetMachineName();
-                updateMachine.UserName = S2.Utility.SystemInfo.GetUserName();
-                updateMachine.DomainName = S2.Utility.SystemInfo.GetDomainName();
+                updateMachine.MachineName = RENTADEX.Utility.SystemInfo.GetMachineName();
+                updateMachine.UserName = RENTADEX.Utility.SystemInfo.GetUserName();
+                updateMachine.DomainName = RENTADEX.Utility.SystemInfo.GetDomainName();
                 bool deviceTypeFound = false;
                 // Tries the serial number up to 5 times, 50 ms apart, because an empty result
                 // counts as a failure. After 5 misses DeviceType keeps the last value, which may
@@ -142,7 +142,7 @@ namespace NextGenDMClientWebSvc
                 {
                     try
                     {
-                        updateMachine.DeviceType = S2.Utility.SystemInfo.GetMachineSerialNumber();
+                        updateMachine.DeviceType = RENTADEX.Utility.SystemInfo.GetMachineSerialNumber();
                         if(!string.IsNullOrEmpty(updateMachine.DeviceType))
                             deviceTypeFound = true;
                         else
@@ -156,13 +156,13 @@ namespace NextGenDMClientWebSvc
                     if (deviceTypeFound)
                         break;
                 }
-                updateMachine.OSVersion = S2.Utility.SystemInfo.GetOsVersionString();
-                updateMachine.OSLocalization = S2.Utility.SystemInfo.GetOsLocalization();
-                updateMachine.DotNetVersion = S2.Utility.SystemInfo.GetDotnetVersion();
-                updateMachine.OSType = S2.Utility.SystemInfo.GetProcessorArchitecture();
+                updateMachine.OSVersion = RENTADEX.Utility.SystemInfo.GetOsVersionString();
+                updateMachine.OSLocalization = RENTADEX.Utility.SystemInfo.GetOsLocalization();
+                updateMachine.DotNetVersion = RENTADEX.Utility.SystemInfo.GetDotnetVersion();
+                updateMachine.OSType = RENTADEX.Utility.SystemInfo.GetProcessorArchitecture();
 
-                updateMachine.MACAddress = S2.Utility.SystemInfo.GetMacAddress();
-                updateMachine.IPAddress = S2.Utility.SystemInfo.IpAddressesString;
+                updateMachine.MACAddress = RENTADEX.Utility.SystemInfo.GetMacAddress();
+                updateMachine.IPAddress = RENTADEX.Utility.SystemInfo.IpAddressesString;
                 // WMI is taken to be available whenever a MAC address was found. A null MAC makes
                 // this throw, and the outer catch logs it.
                 updateMachine.WMIAvailable = updateMachine.MACAddress.Length > 0;

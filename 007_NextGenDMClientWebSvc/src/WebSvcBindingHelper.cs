@@ -7,13 +7,14 @@ using System.ServiceModel;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml;
-using S2.Utility;
+using RENTADEX.Utility;
 using RENTADEX.Configuration;
 using RENTADEX.Logging;
 using LANNEVAN.ProxyUtility;
 using System.Diagnostics;
 using System.Configuration;
 using LANNEVAN.Logger;
+using EventLogger = RENTADEX.Logging.EventLogger;
 
 namespace NextGenDMClientWebSvc
 {

@@ -25,7 +25,7 @@ using NextGenDMClientWebSvc.Download;
 using NextGenDMClientWebSvc.GeneralWCFService;
 using LANNEVAN.Logger;
 using LANNEVAN.ProxyUtility;
-using S2.Utility;
+using RENTADEX.Utility;
 using S2.Utility.Cmd;
 using Ionic.Zlib;
 using RENTADEX.Logging.Helpers;

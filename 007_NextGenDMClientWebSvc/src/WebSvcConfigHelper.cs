@@ -19,7 +19,7 @@ using NextGenDMClientWebSvc.BitsClasses;
 using NextGenDMClientWebSvc.GeneralWCFService;
 using NextGenDMRemotingClass;
 using LANNEVAN.ProxyUtility;
-using S2.Utility;
+using RENTADEX.Utility;
 using RENTADEX.Configuration;
 using RENTADEX.Logging;
 

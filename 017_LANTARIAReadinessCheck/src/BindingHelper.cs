@@ -6,7 +6,7 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Xml;
 using LANNEVAN.ProxyUtility;
-using S2.Utility;
+using RENTADEX.Utility;
 using System.Text;
 
 namespace LANTARIAReadinessCheck
