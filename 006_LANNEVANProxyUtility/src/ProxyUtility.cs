@@ -15,6 +15,7 @@ using LANNEVAN.Logger;
 using NETWORKLIST;
 using AdysTech.CredentialManager;
 using Microsoft.Win32;
+using Rentadex.PackageEngine;
 
 namespace LANNEVAN.ProxyUtility
 {
@@ -217,10 +218,10 @@ namespace LANNEVAN.ProxyUtility
 
 		public static bool IsConnectedToInternet()
 		{
-			// Network List Manager is created through COM from its CLSID. Only a flag for internet
+			// Network List Manager is created by its class. Only a flag for internet
 			// connectivity over IPv4 or IPv6 counts as connected, so local-only or subnet-only
 			// connectivity returns false.
-			INetworkListManager nlm = (INetworkListManager)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("DCB00C01-570F-4A9B-8D69-199FDBA5723B")));
+			INetworkListManager nlm = new NetworkListManager();
 			NLM_CONNECTIVITY ret = nlm.GetConnectivity();
 
 			// No connectivity at all
@@ -1045,14 +1046,14 @@ namespace LANNEVAN.ProxyUtility
 			logger.WriteWarning(lm);
 		}
 
-		private static void LogError(string msg)
+		internal static void LogError(string msg)
 		{
 			EventLogger logger = new EventLogger();
 			LogMessage lm = new LogMessage { Message = msg, MethodName = Convert.ToString(MethodBase.GetCurrentMethod()) };
 			logger.WriteError(lm);
 		}
 
-		private static void LogInfo(string msg)
+		internal static void LogInfo(string msg)
 		{
 			EventLogger logger = new EventLogger();
 			LogMessage lm = new LogMessage { Message = msg, MethodName = Convert.ToString(MethodBase.GetCurrentMethod()) };

@@ -222,7 +222,7 @@ namespace NextGenDMClientWebSvc
         {
             // Proxy detection targets the command URL without its trailing "/ws". The call flag
             // depends on whether this is a service call or an agent call.
-            ProxyData pd = ProxyUtility.GetProxy(GetCommandUrl, serviceCall ? ProxyUtility.CallFlag.Served : ProxyUtility.CallFlag.Agent, true);
+            ProxyData pd = ProxyUtility.GetProxy(GetCommandUrl, serviceCall ? ProxyUtility.CallFlag.CallOnceADay : ProxyUtility.CallFlag.CallAlways, true);
 
             // Any failure to detect a proxy, or having no network, aborts binding creation.
             // GetWS2007HttpBinding logs this and rethrows it to the caller.

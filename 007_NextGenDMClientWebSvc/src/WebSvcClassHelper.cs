@@ -2637,7 +2637,7 @@ namespace NextGenDMClientWebSvc
             if (!ProcessApps.ProcessFiles.IsApplicationRunning(AppSettingsBase.ReadinessCheckClientApplicationName))
             {
 
-                var proxyObj = ProxyUtility.GetProxy("https://readinesscheck.example/ReceiveData.svc", ProxyUtility.CallFlag.WSCALL, true);
+                var proxyObj = ProxyUtility.GetProxy("https://readinesscheck.example/ReceiveData.svc", ProxyUtility.CallFlag.CallNever, true);
                 string sargs = " /rcval " + programId + " /name ActivationCode /value " + pak;
                 string logArgs = sargs;
                 if (proxyObj.UsesProxy && !string.IsNullOrWhiteSpace(proxyObj.GetCredentialUser) && !string.IsNullOrWhiteSpace(proxyObj.GetCredentialPassword))

@@ -480,7 +480,7 @@ namespace NextGenDMClientWebSvc
             {
                 httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
                 httpWebRequest.Timeout = _defaultTimeout;
-                proxyData = ProxyUtility.GetProxy(url, serviceCall ? ProxyUtility.CallFlag.ServiceCall : ProxyUtility.CallFlag.NoServiceCall);
+                proxyData = ProxyUtility.GetProxy(url, serviceCall ? ProxyUtility.CallFlag.CallOnceADay : ProxyUtility.CallFlag.CallAlways);
 
                 // NoNetwork or a failed proxy lookup goes to the outer catch and returns false
                 // without sending a request.
@@ -583,7 +583,7 @@ namespace NextGenDMClientWebSvc
                 if (timeout > 0)
                     _defaultTimeout = timeout * 1000;
                 httpWebRequest.Timeout = _defaultTimeout;
-                proxyData = ProxyUtility.GetProxy(url, serviceCall ? ProxyUtility.CallFlag.ServiceCall : ProxyUtility.CallFlag.NoServiceCall);
+                proxyData = ProxyUtility.GetProxy(url, serviceCall ? ProxyUtility.CallFlag.CallOnceADay : ProxyUtility.CallFlag.CallAlways);
                 if (proxyData.NoNetwork || !proxyData.Success)
                 {
                     throw new System.Exception("Cannot connect to service");
@@ -1159,7 +1159,7 @@ namespace NextGenDMClientWebSvc
             ProxyData actual = new ProxyData("no proxy used", true, false);
             try
             {
-                actual = ProxyUtility.GetProxy(url, serviceCall? ProxyUtility.CallFlag.ServiceCall: ProxyUtility.CallFlag.NoServiceCall);
+                actual = ProxyUtility.GetProxy(url, serviceCall? ProxyUtility.CallFlag.CallOnceADay: ProxyUtility.CallFlag.CallAlways);
                 if (actual.Success && actual.UsesProxy)
                 {
                     proxySet.ProxyList = new string[] { actual.GetProxyAddress };
@@ -1189,7 +1189,7 @@ namespace NextGenDMClientWebSvc
             {
                 // Always resolved as a service call, whatever mode the caller uses. On failure the
                 // credentials are null.
-                var data = ProxyUtility.GetProxy(url, ProxyUtility.CallFlag.ServiceCall);
+                var data = ProxyUtility.GetProxy(url, ProxyUtility.CallFlag.CallOnceADay);
                 cred = new BitsDownloadMgr.Interop.BitsCredentials
                 {
                     AuthenticationScheme = BitsDownloadMgr.Interop.AuthenticationScheme.BITS_AUTHENTICATION_SCHEME_BASIC,

@@ -4,6 +4,8 @@ using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Security.Principal;
 using Microsoft.Win32;
+using LANNEVAN.ProxyUtility;
+using EngineEventLog = LANNEVAN.ProxyUtility.ProxyUtility; // built in the proxy utility, it logs through the utility's logger
 
 namespace Rentadex.PackageEngine
 {

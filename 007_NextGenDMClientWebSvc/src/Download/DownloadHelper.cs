@@ -98,7 +98,7 @@ namespace NextGenDMClientWebSvc.Download
                 var request = (HttpWebRequest) WebRequest.Create(url);
                 // 30 second timeout for the HEAD request.
                 request.Timeout = 30000;
-                LANNEVAN.ProxyUtility.ProxyData pd = LANNEVAN.ProxyUtility.ProxyUtility.GetProxy(url, serviceCall ? LANNEVAN.ProxyUtility.ProxyUtility.CallFlag.ServiceCall : LANNEVAN.ProxyUtility.ProxyUtility.CallFlag.NonServiceCall, true);
+                LANNEVAN.ProxyUtility.ProxyData pd = LANNEVAN.ProxyUtility.ProxyUtility.GetProxy(url, serviceCall ? LANNEVAN.ProxyUtility.ProxyUtility.CallFlag.CallOnceADay : LANNEVAN.ProxyUtility.ProxyUtility.CallFlag.CallAlways, true);
                 // With no network or no proxy result, give up before sending anything.
                 if (pd.NoNetwork || ! pd.Success )
                 {
