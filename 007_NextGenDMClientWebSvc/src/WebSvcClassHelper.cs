@@ -25,7 +25,7 @@ using NextGenDMClientWebSvc.Download;
 using NextGenDMClientWebSvc.GeneralWCFService;
 using LANNEVAN.Logger;
 using LANNEVAN.ProxyUtility;
-using S2.Utility;
+using RENTADEX.Utility;
 using S2.Utility.Cmd;
 using Ionic.Zlib;
 using RENTADEX.Logging.Helpers;
@@ -2637,7 +2637,7 @@ namespace NextGenDMClientWebSvc
             if (!ProcessApps.ProcessFiles.IsApplicationRunning(AppSettingsBase.ReadinessCheckClientApplicationName))
             {
 
-                var proxyObj = ProxyUtility.GetProxy("https://readinesscheck.example/ReceiveData.svc", ProxyUtility.CallFlag.WSCALL, true);
+                var proxyObj = ProxyUtility.GetProxy("https://readinesscheck.example/ReceiveData.svc", ProxyUtility.CallFlag.CallNever, true);
                 string sargs = " /rcval " + programId + " /name ActivationCode /value " + pak;
                 string logArgs = sargs;
                 if (proxyObj.UsesProxy && !string.IsNullOrWhiteSpace(proxyObj.GetCredentialUser) && !string.IsNullOrWhiteSpace(proxyObj.GetCredentialPassword))
