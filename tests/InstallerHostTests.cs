@@ -15,10 +15,18 @@ namespace DeviceManagement.Tests
         {
             private readonly Process process;
 
-            public HostProcess()
+            public HostProcess() : this(typeof(RegistryService), "")
             {
-                var exe = typeof(RegistryService).Assembly.Location;
-                var info = new ProcessStartInfo("mono", "\"" + exe + "\"")
+            }
+
+            /// <summary>
+            /// Starts the program that holds the type (a stand-in of stubs/ also says when it is ready
+            /// and stops with ENTER), from the build output rather than the test run's shadow copy.
+            /// </summary>
+            public HostProcess(Type program, string arguments)
+            {
+                var exe = new Uri(program.Assembly.CodeBase).LocalPath;
+                var info = new ProcessStartInfo("mono", "\"" + exe + "\" " + arguments)
                 {
                     UseShellExecute = false,
                     RedirectStandardInput = true,

@@ -56,7 +56,7 @@ namespace DeviceManagement.Tests
         /// through Windows-only calls. The assemblies that the lookup loads are loaded first,
         /// while the build output is still readable.
         /// </summary>
-        private sealed class SignedInUser : IDisposable
+        internal sealed class SignedInUser : IDisposable
         {
             private const uint Nobody = 65534;
             private readonly bool switched;
