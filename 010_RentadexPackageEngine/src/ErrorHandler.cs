@@ -9,7 +9,7 @@ namespace Rentadex.PackageEngine
         {
             // Both modes write the error to the event log; only interactive mode also shows a
             // modal dialog, which blocks until dismissed.
-            if (packageEngineMode == PackageEngineMode.InteractiveMode)
+            if (packageEngineMode == PackageEngineMode.Interactive)
             {
                 EngineEventLog.LogError(msg);
                 MessageBox.Show(msg, "Error", MessageBoxButton.OK, MessageBoxImage.Error);

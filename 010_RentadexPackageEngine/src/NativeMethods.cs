@@ -222,6 +222,27 @@ namespace Rentadex.PackageEngine
             TokenPrimary = 1,
             TokenImpersonation
         }
+
+        internal enum ACCESS_MASK
+        {
+            MAXIMUM_ALLOWED = 0x02000000
+        }
+
+        internal enum STARTF
+        {
+            STARTF_USESHOWWINDOW = 0x00000001,
+            STARTF_USEPOSITION = 0x00000004
+        }
+
+        internal enum ShowWindowCommands
+        {
+            Show = 5
+        }
+
+        internal enum ProcessCreationFlags : uint
+        {
+            CREATE_NEW_CONSOLE = 0x00000010
+        }
     }
 
     /// <summary>

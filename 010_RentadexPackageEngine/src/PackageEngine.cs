@@ -1,4 +1,3 @@
-using CredentialManagement;
 using Ionic.Crc;
 using Ionic.Zip;
 using Ionic.Zlib;
@@ -1732,10 +1731,10 @@ namespace Rentadex.PackageEngine
                 IntPtr dupedTokenUser = IntPtr.Zero;
                 if (!SafeNativeMethods.DuplicateTokenEx(
                     hUserToken,
-                    (UInt32)SafeNativeMethods.ACCESS_MASK.MAXIMUM_ALLOWED,
+                    (int)SafeNativeMethods.ACCESS_MASK.MAXIMUM_ALLOWED,
                     ref tokenIdentity,
-                    (UInt32)SafeNativeMethods.SecurityImpersonationLevel.Impersonation,
-                    (UInt32)SafeNativeMethods.TokenType.Primary,
+                    (int)SafeNativeMethods.SECURITY_IMPERSONATION_LEVEL.SecurityImpersonation,
+                    (int)SafeNativeMethods.TOKEN_TYPE.TokenPrimary,
                     out dupedTokenUser))
                 {
                     throw new System.ApplicationException("[ExecuteProcess] DuplicateTokenEx failed");
