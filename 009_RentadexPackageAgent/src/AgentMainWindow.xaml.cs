@@ -668,8 +668,8 @@ namespace Rentadex.PackageAgent
             {
                 case NextGenDMClientService.enumSubClientCmds._eUnPack:
                     this._clientServiceWrapper.EJobExecutionStatus = NextGenDMClientService.enumJobExecutionStatus._eUnPackSuccess;
-                    if (this._documentManager.PackageType == PackageType.Execute_Package ||
-                        this._documentManager.PackageType == PackageType.Interactive_Package)
+                    if (this._documentManager.PackageType == PackageType.DeviceManagement ||
+                        this._documentManager.PackageType == PackageType.DMInstall)
                     {
                         PSObject variable = this._documentManager.GetVariable(CstrPayloadExecutionstatus);
                         if (variable != null)
@@ -691,7 +691,7 @@ namespace Rentadex.PackageAgent
                         // success for execute and interactive packages.
                         this._clientServiceWrapper.EJobExecutionStatus = NextGenDMClientService.enumJobExecutionStatus._eExecuteSuccess;
                     }
-                    else if (this._documentManager.PackageType == PackageType.Installer_Package)
+                    else if (this._documentManager.PackageType == PackageType.Install)
                     {
                         PSObject variable = this._documentManager.GetVariable(CstrPackageInstallStatus);
                         if (variable != null)
@@ -733,7 +733,7 @@ namespace Rentadex.PackageAgent
                             }
                         }
                     }
-                    else if (this._documentManager.PackageType == PackageType.Archive_Package)
+                    else if (this._documentManager.PackageType == PackageType.Files)
                     {
                         this._clientServiceWrapper.ESubClientTypeDest = NextGenDMClientService.enumSubClientType._eRTLoaderStd;
                         PackageItems packageEntries = this._documentManager.PackageEntries;
@@ -775,9 +775,9 @@ namespace Rentadex.PackageAgent
                 case NextGenDMClientService.enumSubClientCmds._eUnPack:
                     // Package types that run a payload report execute failure. Other types report
                     // unpack failure.
-                    if (this._documentManager.PackageType == PackageType.Execute_Package ||
-                        this._documentManager.PackageType == PackageType.Interactive_Package ||
-                        this._documentManager.PackageType == PackageType.Installer_Package)
+                    if (this._documentManager.PackageType == PackageType.DeviceManagement ||
+                        this._documentManager.PackageType == PackageType.DMInstall ||
+                        this._documentManager.PackageType == PackageType.Install)
                     {
                         this._clientServiceWrapper.EJobExecutionStatus = NextGenDMClientService.enumJobExecutionStatus._eExecuteFailed;
                     }
@@ -890,9 +890,7 @@ namespace Rentadex.PackageAgent
            
             string outp;
             string filePath = _agentConfiguration.ExecuteFolder + "\\Test.pak";
-            // The source array passes the wrapper's FullPath followed by a null entry to the
-            // engine.
-            bool result = Rentadex.PackageEngine.PackageEngine.CreateFilePackage(new string[] { this._clientServiceWrapper.FullPath, null }, filePath, out outp);
+            bool result = Rentadex.PackageEngine.PackageEngine.CreateFilePackage(new string[] { this._clientServiceWrapper.FullPath }, filePath, out outp);
             if (result)
             {
                 EngineEventLog.LogInfo(Properties.Resources.cstrPackageCreatedSuccessfully + filePath);

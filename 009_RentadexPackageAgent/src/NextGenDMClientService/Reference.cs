@@ -218,6 +218,714 @@ namespace Rentadex.PackageAgent.NextGenDMClientService {
     }
     
     /// <remarks/>
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="SubscribedClientRequest", Namespace="http://schemas.datacontract.org/2004/07/NextGenDMClientSvc")]
+    [System.SerializableAttribute()]
+    public class SubscribedClientRequest : object, System.Runtime.Serialization.IExtensibleDataObject, System.ComponentModel.INotifyPropertyChanged {
+        
+        [System.NonSerializedAttribute()]
+        private System.Runtime.Serialization.ExtensionDataObject extensionDataField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string ArtifactIDField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string CurrentVersionDetailsField;
+        
+        private bool IsManualField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string JobIdField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string ProcessIDField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string ProfileNameField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string SessionIdField;
+        
+        private Rentadex.PackageAgent.NextGenDMClientService.enumSubClientType eSubClientTypeField;
+        
+        [global::System.ComponentModel.BrowsableAttribute(false)]
+        public System.Runtime.Serialization.ExtensionDataObject ExtensionData {
+            get {
+                return this.extensionDataField;
+            }
+            set {
+                this.extensionDataField = value;
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string ArtifactID {
+            get {
+                return this.ArtifactIDField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.ArtifactIDField, value) != true)) {
+                    this.ArtifactIDField = value;
+                    this.RaisePropertyChanged("ArtifactID");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string CurrentVersionDetails {
+            get {
+                return this.CurrentVersionDetailsField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.CurrentVersionDetailsField, value) != true)) {
+                    this.CurrentVersionDetailsField = value;
+                    this.RaisePropertyChanged("CurrentVersionDetails");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public bool IsManual {
+            get {
+                return this.IsManualField;
+            }
+            set {
+                if ((this.IsManualField.Equals(value) != true)) {
+                    this.IsManualField = value;
+                    this.RaisePropertyChanged("IsManual");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string JobId {
+            get {
+                return this.JobIdField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.JobIdField, value) != true)) {
+                    this.JobIdField = value;
+                    this.RaisePropertyChanged("JobId");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string ProcessID {
+            get {
+                return this.ProcessIDField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.ProcessIDField, value) != true)) {
+                    this.ProcessIDField = value;
+                    this.RaisePropertyChanged("ProcessID");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string ProfileName {
+            get {
+                return this.ProfileNameField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.ProfileNameField, value) != true)) {
+                    this.ProfileNameField = value;
+                    this.RaisePropertyChanged("ProfileName");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string SessionId {
+            get {
+                return this.SessionIdField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.SessionIdField, value) != true)) {
+                    this.SessionIdField = value;
+                    this.RaisePropertyChanged("SessionId");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public Rentadex.PackageAgent.NextGenDMClientService.enumSubClientType eSubClientType {
+            get {
+                return this.eSubClientTypeField;
+            }
+            set {
+                if ((this.eSubClientTypeField.Equals(value) != true)) {
+                    this.eSubClientTypeField = value;
+                    this.RaisePropertyChanged("eSubClientType");
+                }
+            }
+        }
+        
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        
+        protected void RaisePropertyChanged(string propertyName) {
+            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
+            if ((propertyChanged != null)) {
+                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+            }
+        }
+    }
+    
+    /// <remarks/>
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="GeneralFileParams", Namespace="http://schemas.datacontract.org/2004/07/NextGenDMClientSvc")]
+    [System.SerializableAttribute()]
+    public class GeneralFileParams : object, System.Runtime.Serialization.IExtensibleDataObject, System.ComponentModel.INotifyPropertyChanged {
+        
+        [System.NonSerializedAttribute()]
+        private System.Runtime.Serialization.ExtensionDataObject extensionDataField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string FileNameField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string FullPathField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string JobIdField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string LogDataField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string SessionIdField;
+        
+        private bool StatusField;
+        
+        private Rentadex.PackageAgent.NextGenDMClientService.enumJobExecutionStatus eJobExecutionStatusField;
+        
+        private Rentadex.PackageAgent.NextGenDMClientService.enumJobLocalClientStatus eJobLocalClientStatusField;
+        
+        private Rentadex.PackageAgent.NextGenDMClientService.enumJobStatus eJobStatusCmdsField;
+        
+        private Rentadex.PackageAgent.NextGenDMClientService.enumPayloadStatus ePayloadStatusField;
+        
+        private Rentadex.PackageAgent.NextGenDMClientService.enumSubClientCmds eSubClientCmdsField;
+        
+        private Rentadex.PackageAgent.NextGenDMClientService.enumSubClientType eSubClientTypeDestField;
+        
+        private Rentadex.PackageAgent.NextGenDMClientService.enumSubClientType eSubClientTypeSrcField;
+        
+        [global::System.ComponentModel.BrowsableAttribute(false)]
+        public System.Runtime.Serialization.ExtensionDataObject ExtensionData {
+            get {
+                return this.extensionDataField;
+            }
+            set {
+                this.extensionDataField = value;
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string FileName {
+            get {
+                return this.FileNameField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.FileNameField, value) != true)) {
+                    this.FileNameField = value;
+                    this.RaisePropertyChanged("FileName");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string FullPath {
+            get {
+                return this.FullPathField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.FullPathField, value) != true)) {
+                    this.FullPathField = value;
+                    this.RaisePropertyChanged("FullPath");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string JobId {
+            get {
+                return this.JobIdField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.JobIdField, value) != true)) {
+                    this.JobIdField = value;
+                    this.RaisePropertyChanged("JobId");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string LogData {
+            get {
+                return this.LogDataField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.LogDataField, value) != true)) {
+                    this.LogDataField = value;
+                    this.RaisePropertyChanged("LogData");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string SessionId {
+            get {
+                return this.SessionIdField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.SessionIdField, value) != true)) {
+                    this.SessionIdField = value;
+                    this.RaisePropertyChanged("SessionId");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public bool Status {
+            get {
+                return this.StatusField;
+            }
+            set {
+                if ((this.StatusField.Equals(value) != true)) {
+                    this.StatusField = value;
+                    this.RaisePropertyChanged("Status");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public Rentadex.PackageAgent.NextGenDMClientService.enumJobExecutionStatus eJobExecutionStatus {
+            get {
+                return this.eJobExecutionStatusField;
+            }
+            set {
+                if ((this.eJobExecutionStatusField.Equals(value) != true)) {
+                    this.eJobExecutionStatusField = value;
+                    this.RaisePropertyChanged("eJobExecutionStatus");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public Rentadex.PackageAgent.NextGenDMClientService.enumJobLocalClientStatus eJobLocalClientStatus {
+            get {
+                return this.eJobLocalClientStatusField;
+            }
+            set {
+                if ((this.eJobLocalClientStatusField.Equals(value) != true)) {
+                    this.eJobLocalClientStatusField = value;
+                    this.RaisePropertyChanged("eJobLocalClientStatus");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public Rentadex.PackageAgent.NextGenDMClientService.enumJobStatus eJobStatusCmds {
+            get {
+                return this.eJobStatusCmdsField;
+            }
+            set {
+                if ((this.eJobStatusCmdsField.Equals(value) != true)) {
+                    this.eJobStatusCmdsField = value;
+                    this.RaisePropertyChanged("eJobStatusCmds");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public Rentadex.PackageAgent.NextGenDMClientService.enumPayloadStatus ePayloadStatus {
+            get {
+                return this.ePayloadStatusField;
+            }
+            set {
+                if ((this.ePayloadStatusField.Equals(value) != true)) {
+                    this.ePayloadStatusField = value;
+                    this.RaisePropertyChanged("ePayloadStatus");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public Rentadex.PackageAgent.NextGenDMClientService.enumSubClientCmds eSubClientCmds {
+            get {
+                return this.eSubClientCmdsField;
+            }
+            set {
+                if ((this.eSubClientCmdsField.Equals(value) != true)) {
+                    this.eSubClientCmdsField = value;
+                    this.RaisePropertyChanged("eSubClientCmds");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public Rentadex.PackageAgent.NextGenDMClientService.enumSubClientType eSubClientTypeDest {
+            get {
+                return this.eSubClientTypeDestField;
+            }
+            set {
+                if ((this.eSubClientTypeDestField.Equals(value) != true)) {
+                    this.eSubClientTypeDestField = value;
+                    this.RaisePropertyChanged("eSubClientTypeDest");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public Rentadex.PackageAgent.NextGenDMClientService.enumSubClientType eSubClientTypeSrc {
+            get {
+                return this.eSubClientTypeSrcField;
+            }
+            set {
+                if ((this.eSubClientTypeSrcField.Equals(value) != true)) {
+                    this.eSubClientTypeSrcField = value;
+                    this.RaisePropertyChanged("eSubClientTypeSrc");
+                }
+            }
+        }
+        
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        
+        protected void RaisePropertyChanged(string propertyName) {
+            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
+            if ((propertyChanged != null)) {
+                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+            }
+        }
+    }
+    
+    /// <remarks/>
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="SubscribedClientResponse", Namespace="http://schemas.datacontract.org/2004/07/NextGenDMClientSvc")]
+    [System.SerializableAttribute()]
+    public class SubscribedClientResponse : object, System.Runtime.Serialization.IExtensibleDataObject, System.ComponentModel.INotifyPropertyChanged {
+        
+        [System.NonSerializedAttribute()]
+        private System.Runtime.Serialization.ExtensionDataObject extensionDataField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string JobIdField;
+        
+        private bool StatusField;
+        
+        private Rentadex.PackageAgent.NextGenDMClientService.enumJobLocalClientStatus eJobLocalClientStatusField;
+        
+        [global::System.ComponentModel.BrowsableAttribute(false)]
+        public System.Runtime.Serialization.ExtensionDataObject ExtensionData {
+            get {
+                return this.extensionDataField;
+            }
+            set {
+                this.extensionDataField = value;
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string JobId {
+            get {
+                return this.JobIdField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.JobIdField, value) != true)) {
+                    this.JobIdField = value;
+                    this.RaisePropertyChanged("JobId");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public bool Status {
+            get {
+                return this.StatusField;
+            }
+            set {
+                if ((this.StatusField.Equals(value) != true)) {
+                    this.StatusField = value;
+                    this.RaisePropertyChanged("Status");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public Rentadex.PackageAgent.NextGenDMClientService.enumJobLocalClientStatus eJobLocalClientStatus {
+            get {
+                return this.eJobLocalClientStatusField;
+            }
+            set {
+                if ((this.eJobLocalClientStatusField.Equals(value) != true)) {
+                    this.eJobLocalClientStatusField = value;
+                    this.RaisePropertyChanged("eJobLocalClientStatus");
+                }
+            }
+        }
+        
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        
+        protected void RaisePropertyChanged(string propertyName) {
+            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
+            if ((propertyChanged != null)) {
+                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+            }
+        }
+    }
+    
+    /// <remarks/>
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="UploadDataRequest", Namespace="http://schemas.datacontract.org/2004/07/NextGenDMClientSvc")]
+    [System.SerializableAttribute()]
+    public class UploadDataRequest : object, System.Runtime.Serialization.IExtensibleDataObject, System.ComponentModel.INotifyPropertyChanged {
+        
+        [System.NonSerializedAttribute()]
+        private System.Runtime.Serialization.ExtensionDataObject extensionDataField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string FullPathField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string JobIdField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string SessionIdField;
+        
+        private bool StatusField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private byte[] byDataField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private byte[] byencodedOEProjectDataField;
+        
+        private Rentadex.PackageAgent.NextGenDMClientService.enumSubClientCmds eSubClientCmdsField;
+        
+        private Rentadex.PackageAgent.NextGenDMClientService.enumSubClientType eSubClientTypeField;
+        
+        [global::System.ComponentModel.BrowsableAttribute(false)]
+        public System.Runtime.Serialization.ExtensionDataObject ExtensionData {
+            get {
+                return this.extensionDataField;
+            }
+            set {
+                this.extensionDataField = value;
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string FullPath {
+            get {
+                return this.FullPathField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.FullPathField, value) != true)) {
+                    this.FullPathField = value;
+                    this.RaisePropertyChanged("FullPath");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string JobId {
+            get {
+                return this.JobIdField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.JobIdField, value) != true)) {
+                    this.JobIdField = value;
+                    this.RaisePropertyChanged("JobId");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string SessionId {
+            get {
+                return this.SessionIdField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.SessionIdField, value) != true)) {
+                    this.SessionIdField = value;
+                    this.RaisePropertyChanged("SessionId");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public bool Status {
+            get {
+                return this.StatusField;
+            }
+            set {
+                if ((this.StatusField.Equals(value) != true)) {
+                    this.StatusField = value;
+                    this.RaisePropertyChanged("Status");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public byte[] byData {
+            get {
+                return this.byDataField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.byDataField, value) != true)) {
+                    this.byDataField = value;
+                    this.RaisePropertyChanged("byData");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public byte[] byencodedOEProjectData {
+            get {
+                return this.byencodedOEProjectDataField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.byencodedOEProjectDataField, value) != true)) {
+                    this.byencodedOEProjectDataField = value;
+                    this.RaisePropertyChanged("byencodedOEProjectData");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public Rentadex.PackageAgent.NextGenDMClientService.enumSubClientCmds eSubClientCmds {
+            get {
+                return this.eSubClientCmdsField;
+            }
+            set {
+                if ((this.eSubClientCmdsField.Equals(value) != true)) {
+                    this.eSubClientCmdsField = value;
+                    this.RaisePropertyChanged("eSubClientCmds");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public Rentadex.PackageAgent.NextGenDMClientService.enumSubClientType eSubClientType {
+            get {
+                return this.eSubClientTypeField;
+            }
+            set {
+                if ((this.eSubClientTypeField.Equals(value) != true)) {
+                    this.eSubClientTypeField = value;
+                    this.RaisePropertyChanged("eSubClientType");
+                }
+            }
+        }
+        
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        
+        protected void RaisePropertyChanged(string propertyName) {
+            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
+            if ((propertyChanged != null)) {
+                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+            }
+        }
+    }
+    
+    /// <remarks/>
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="UploadDataResponse", Namespace="http://schemas.datacontract.org/2004/07/NextGenDMClientSvc")]
+    [System.SerializableAttribute()]
+    public class UploadDataResponse : object, System.Runtime.Serialization.IExtensibleDataObject, System.ComponentModel.INotifyPropertyChanged {
+        
+        [System.NonSerializedAttribute()]
+        private System.Runtime.Serialization.ExtensionDataObject extensionDataField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string JobIdField;
+        
+        private bool StatusField;
+        
+        private Rentadex.PackageAgent.NextGenDMClientService.enumJobExecutionStatus eJobExecutionStatusField;
+        
+        private Rentadex.PackageAgent.NextGenDMClientService.enumSubClientType eSubClientTypeField;
+        
+        [global::System.ComponentModel.BrowsableAttribute(false)]
+        public System.Runtime.Serialization.ExtensionDataObject ExtensionData {
+            get {
+                return this.extensionDataField;
+            }
+            set {
+                this.extensionDataField = value;
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string JobId {
+            get {
+                return this.JobIdField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.JobIdField, value) != true)) {
+                    this.JobIdField = value;
+                    this.RaisePropertyChanged("JobId");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public bool Status {
+            get {
+                return this.StatusField;
+            }
+            set {
+                if ((this.StatusField.Equals(value) != true)) {
+                    this.StatusField = value;
+                    this.RaisePropertyChanged("Status");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public Rentadex.PackageAgent.NextGenDMClientService.enumJobExecutionStatus eJobExecutionStatus {
+            get {
+                return this.eJobExecutionStatusField;
+            }
+            set {
+                if ((this.eJobExecutionStatusField.Equals(value) != true)) {
+                    this.eJobExecutionStatusField = value;
+                    this.RaisePropertyChanged("eJobExecutionStatus");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public Rentadex.PackageAgent.NextGenDMClientService.enumSubClientType eSubClientType {
+            get {
+                return this.eSubClientTypeField;
+            }
+            set {
+                if ((this.eSubClientTypeField.Equals(value) != true)) {
+                    this.eSubClientTypeField = value;
+                    this.RaisePropertyChanged("eSubClientType");
+                }
+            }
+        }
+        
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        
+        protected void RaisePropertyChanged(string propertyName) {
+            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
+            if ((propertyChanged != null)) {
+                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+            }
+        }
+    }
+    
+    /// <remarks/>
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
     [System.Runtime.Serialization.DataContractAttribute(Name="DsLoggingLevel", Namespace="http://schemas.datacontract.org/2004/07/NextGenDMRemotingClass")]
     public enum DsLoggingLevel {
@@ -489,6 +1197,14 @@ namespace Rentadex.PackageAgent.NextGenDMClientService {
         /// <remarks/>
         [System.Runtime.Serialization.EnumMemberAttribute()]
         _eUploadFailed = 11,
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        _eInstallerSuccess = 12,
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        _eInstallerFailure = 13,
     }
     
     /// <remarks/>
