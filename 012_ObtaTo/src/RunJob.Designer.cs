@@ -64,7 +64,6 @@ namespace ObtaTo
             this.Controls.Add(this.btnRunJob);
             this.Controls.Add(this.dgJobs);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.Fixed3D;
-            this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.Name = "RunJob";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Execute Package";

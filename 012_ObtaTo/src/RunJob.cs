@@ -8,12 +8,12 @@ using RENTADEX.Logging;
 using RENTADEX.Utility;
 using RENTADEX.Windows.Forms;
 using ObtaTo.Classes;
-using ObtaTo.NextGenDMClientService;
+using Rentadex.PackageAgent.NextGenDMClientService;
 using System.IO;
 
 namespace ObtaTo
 {
-    public partial class RunJob : Form
+    public partial class RunJob : RENTADEX.Windows.Forms.Form
     {
         private ClientServiceSubscriptionClient csClient;
         public sealed override string Text
