@@ -6,6 +6,8 @@ using LANTARIACustomBootStrapper.Classes;
 using LANTARIACustomBootStrapper.Views;
 using System.Net;
 
+[assembly: BootstrapperApplication(typeof(LANTARIACustomBootStrapper.WixBootstrapper))]
+
 namespace LANTARIACustomBootStrapper
 {
     /// <summary>

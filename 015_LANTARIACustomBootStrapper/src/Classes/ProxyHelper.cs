@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using LANNEVAN.ProxyUtility;
 using LANTARIAReadinessCheck;
 using Microsoft.Win32;
 
