@@ -7,7 +7,7 @@ namespace DeviceManagement.Tests
     public class ReadinessCheckTests
     {
         /// <summary>The readiness server stand-in, on the addresses that the client's settings give.</summary>
-        private static InstallerHostTests.HostProcess StartServer()
+        internal static InstallerHostTests.HostProcess StartServer()
         {
             return new InstallerHostTests.HostProcess(typeof(ReadinessServer.Program),
                 BindingHelper.GetLantariaWebServiceConnectionProfileUrl(true) + " " + BindingHelper.GetReadinessCheckConnectionProfileUrl(true));
