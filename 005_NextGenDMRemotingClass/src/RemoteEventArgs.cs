@@ -14,6 +14,9 @@ namespace NextGenDMRemotingClass
         , eLoggingLevelThree
         , eLoggingLevelFour
         , eLoggingLevelFive
+        // Levels that the web-service client (007) gives its messages.
+        , eInfo
+        , Production
     }; 
 
 

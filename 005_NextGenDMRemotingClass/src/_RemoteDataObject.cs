@@ -25,6 +25,12 @@ namespace NextGenDMRemotingClass
         , _eBG_DisconnectDM             = ( _eBGMessages + 6 )
         , _eBG_FilesAvailable           = ( _eBGMessages + 7 )
         , _eBG_MediaInserted            = ( _eBGMessages + 8 )
+        // Messages of the service to its subscribers (a popup, a normal line, a progress update,
+        // the end of a download), offsets from _eSVMessages.
+        , eGetMessageToPopUp            = ( _eSVMessages + 1 )
+        , RMsgNormal                    = ( _eSVMessages + 2 )
+        , RMsgUpdate                    = ( _eSVMessages + 3 )
+        , RMsgClose                     = ( _eSVMessages + 4 )
 } ;
  
 

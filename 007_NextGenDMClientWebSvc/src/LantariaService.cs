@@ -94,7 +94,7 @@ namespace NextGenDMClientWebSvc
                 }
                 // Initialize ws2005 service client
                 using (var svcClient =
-                    new XCoreWebService(WebSvcBindingHelper.GetBinding(service:true),
+                    new XCoreWebService(WebSvcBindingHelper.GetBinding(serviceCall:true),
                     string.IsNullOrEmpty(_lantariaServiceUrl) ? WebSvcBindingHelper.GetEndpoint() : WebSvcBindingHelper.GetEndpoint(_lantariaServiceUrl), true))
                 {
                     Global.EventLogger.WriteDebug(new LogMessage

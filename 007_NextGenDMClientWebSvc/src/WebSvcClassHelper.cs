@@ -19,16 +19,18 @@ using System.Security.Permissions;
 using System.ServiceModel;
 using System.ServiceModel.Description;
 using BitsDownloadMgr.Interop;
-using MGTHelper;
 using Microsoft.Win32;
 using NextGenDMClientWebSvc.Download;
 using NextGenDMClientWebSvc.GeneralWCFService;
+using LANTARIAReadinessCheck.LantariaCoreWebService;
+using ServerMgrUpdate = NextGenDMClientWebSvc.GeneralWCFService.ServerMgrUpdate;
+using SubscribedClientRequest = NextGenDMClientWebSvc.GeneralWCFService.SubscribedClientRequest;
+using UpdateInventoryRequest = NextGenDMClientWebSvc.GeneralWCFService.UpdateInventoryRequest;
+using UpdateMachine = NextGenDMClientWebSvc.GeneralWCFService.UpdateMachine;
 using LANNEVAN.Logger;
 using LANNEVAN.ProxyUtility;
 using RENTADEX.Utility;
-using S2.Utility.Cmd;
 using Ionic.Zlib;
-using RENTADEX.Logging.Helpers;
 
 namespace NextGenDMClientWebSvc
 {
@@ -118,7 +120,7 @@ namespace NextGenDMClientWebSvc
 
             try
             {
-                ProcessApps.PurgeOldFiles();
+                ProcessApps.ProcessFiles.PurgeOldFiles();
                 DownloadedJobs = DmClientFileWrapper.LoadActiveJobs(ClientSvcJobFileName);
                 // Stored jobs are not processed for an unregistered machine. The list is still
                 // loaded, so status queries work.
@@ -1290,7 +1292,7 @@ namespace NextGenDMClientWebSvc
             if (CurrentMachine.MgmtUnitID.Length > 0 && CurrentMachine.NodeID.Length > 0)
             {
                 CleanDownloadJobs(true);
-                ProcessApps.PurgeOldFiles();
+                ProcessApps.ProcessFiles.PurgeOldFiles();
             }
         }
 

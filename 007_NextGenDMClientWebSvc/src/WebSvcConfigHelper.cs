@@ -17,6 +17,7 @@ using System.ServiceProcess;
 using BitsDownloadMgr.Interop;
 using NextGenDMClientWebSvc.BitsClasses;
 using NextGenDMClientWebSvc.GeneralWCFService;
+using LANTARIAReadinessCheck.LantariaCoreWebService;
 using NextGenDMRemotingClass;
 using LANNEVAN.ProxyUtility;
 using RENTADEX.Utility;

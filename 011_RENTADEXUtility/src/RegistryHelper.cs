@@ -37,7 +37,8 @@ namespace RENTADEX.Utility
 
                 using (RegistryKey key = hive.CreateSubKey(keyPath))
                 {
-                    key.SetValue(valueName, value, kind);
+                    // Windows writes the text of any value for a string kind; Mono takes only strings.
+                    key.SetValue(valueName, kind == RegistryValueKind.String ? value?.ToString() : value, kind);
                 }
             }
         }

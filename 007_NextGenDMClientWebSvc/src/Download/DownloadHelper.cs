@@ -7,8 +7,8 @@ using System.Management;
 using System.Net;
 using NextGenDMClientWebSvc.BitsClasses;
 using RENTADEX.Configuration;
-using RENTADEX.DSRemotingClass;
 using NextGenDMClientWebSvc.GeneralWCFService;
+using LANTARIAReadinessCheck.LantariaCoreWebService;
 using LANNEVAN.Utility;
 
 namespace NextGenDMClientWebSvc.Download

@@ -38,9 +38,7 @@ namespace NextGenDMClientWebSvc.Download
         {
             try
             {
-                // CLSID used to create the WUA UpdateSession COM object.
-                var theType = Type.GetTypeFromCLSID(new Guid("4CB43D7F-7EEE-4906-8698-60DA1C38F2FE"));
-                var session = (WUApiLib.UpdateSession)Activator.CreateInstance(theType);
+                var session = new WUApiLib.UpdateSession();
                 var updSearcher = session.CreateUpdateSearcher();
                 var totalHistoryCount = updSearcher.GetTotalHistoryCount();
                 if (totalHistoryCount == 0)

@@ -1,3 +1,4 @@
+using LANTARIAReadinessCheck.LantariaCoreWebService;
 namespace NextGenDMClientWebSvc.GeneralWCFService {
     using System.Runtime.Serialization;
     using System;

@@ -408,7 +408,7 @@ namespace LANTARIAReadinessCheck.LantariaCoreWebService {
         private System.Runtime.Serialization.ExtensionDataObject extensionDataField;
         
         [System.Runtime.Serialization.OptionalFieldAttribute()]
-        private string[] _MessagesField;
+        private System.Collections.Generic.List<string> _MessagesField;
         
         [System.Runtime.Serialization.OptionalFieldAttribute()]
         private int _PkIdentifierField;
@@ -439,7 +439,7 @@ namespace LANTARIAReadinessCheck.LantariaCoreWebService {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
-        public string[] _Messages {
+        public System.Collections.Generic.List<string> _Messages {
             get {
                 return this._MessagesField;
             }
