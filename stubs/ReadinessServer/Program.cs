@@ -1,25 +1,16 @@
 // Stand-in for the readiness server, the maker's activation server, which can't be had here. It
 // hosts, on the addresses given on its command line, the readiness contract, whose PAK check is an
-// activation check and so refuses every key, and the connection test of the LANTARIA core web
-// service, which it answers. Both over WS2007HttpBinding without security, as the client binds.
+// activation check and so refuses every key, and the LANTARIA core web service (the management
+// server) of stubs/ManagementServer, with no package to offer, whose connection test the
+// readiness client makes. Both over WS2007HttpBinding without security, as the client binds.
 //   mono ReadinessServer.exe <LANTARIA core URL, ".../ws"> <readiness URL, ".../ws">
 // ENTER stops it.
 using System;
 using System.ServiceModel;
 using LANTARIAReadinessCheck;
-using LANTARIAReadinessCheck.LantariaCoreWebService;
 
 namespace ReadinessServer
 {
-    public class LantariaCoreService : IGeneralWCFService
-    {
-        public bool TestConnection(CommonEnumsenumSubClientType _eClientType)
-        {
-            Console.WriteLine("TestConnection from " + _eClientType);
-            return true;
-        }
-    }
-
     public class ReadinessCheckService : IReadinessCheckService
     {
         /// <summary>
@@ -36,10 +27,10 @@ namespace ReadinessServer
     {
         public static void Main(string[] args)
         {
-            using (var core = new ServiceHost(typeof(LantariaCoreService)))
+            using (var core = new ServiceHost(new ManagementServer.ManagementService()))
             using (var readiness = new ServiceHost(typeof(ReadinessCheckService)))
             {
-                core.AddServiceEndpoint(typeof(IGeneralWCFService), new WS2007HttpBinding(SecurityMode.None), args[0]);
+                core.AddServiceEndpoint(typeof(NextGenDMClientWebSvc.GeneralWCFService.IGeneralWCFService), new WS2007HttpBinding(SecurityMode.None), args[0]);
                 readiness.AddServiceEndpoint(typeof(IReadinessCheckService), new WS2007HttpBinding(SecurityMode.None), args[1]);
                 core.Open();
                 readiness.Open();
