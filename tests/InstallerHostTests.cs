@@ -39,6 +39,20 @@ namespace DeviceManagement.Tests
                 Assert.Equal("The service is ready.", line);
             }
 
+            /// <summary>
+            /// Reads the program's output up to the first line that holds the text.
+            /// </summary>
+            public void WaitForLine(string text)
+            {
+                var read = System.Threading.Tasks.Task.Run(() =>
+                {
+                    string line;
+                    while ((line = process.StandardOutput.ReadLine()) != null && !line.Contains(text)) { }
+                    return line;
+                });
+                Assert.True(read.Wait(TimeSpan.FromSeconds(60)) && read.Result != null, "No line with: " + text);
+            }
+
             public void Dispose()
             {
                 process.StandardInput.WriteLine();
