@@ -18,9 +18,9 @@ namespace DeviceManagement.Tests
     /// <summary>ObtaTo's "Execute Package" form, with the folders and the service endpoint of tests/App.config.</summary>
     public class RunJobTests : IDisposable
     {
-        private const string Root = "/tmp/DeviceManagementTests.ObtaTo";
+        private const string Root = "/tmp/DeviceManagementTests.Client";
         private const string AssetGuid = "5f0c6f1e-0b4e-4c3a-9d55-3a1f2f7d0c11";
-        private static readonly string Archive = Path.Combine(Root, "ArchiveFiles");
+        private static readonly string Archive = Root + "/ArchiveFiles/";
         private static readonly string Download = Path.Combine(Root, "PublicDownload");
 
         /// <summary>The local service (008) as RunJob's client sees it: records the jobs it is told to run again.</summary>
