@@ -10,7 +10,7 @@ namespace NextGenDMClientSvc
     {
         #region Public Properties
         public string ProcessID { get; set; } = string.Empty;
-        public enumSubClientType eSubClientType { get; set; } = enumSubClientType.COMPOSE_EDITOR;
+        public enumSubClientType eSubClientType { get; set; } = enumSubClientType._eGeneral;
         public string SessionId { get; set; } = string.Empty;
         public bool IsManual { get; set; } = false;
         public string CurrentVersionDetails { get; set; } = string.Empty;

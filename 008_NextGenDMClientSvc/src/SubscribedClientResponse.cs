@@ -3,14 +3,14 @@ using NextGenDMClientWebSvc;
 namespace NextGenDMClientSvc
 {
     /// <summary>
-    /// Reply to a subscription. Status starts false and the local status PENDING, so a reply left
+    /// Reply to a subscription. Status starts false and the local status _eNoUpdate, so a reply left
     /// unfilled reads as not yet succeeded.
     /// </summary>
     public class SubscribedClientResponse
     {
         #region Private Member Variables
         private bool _Status = false;
-        private enumJobLocalClientStatus _eJobLocalClientStatus = enumJobLocalClientStatus.PENDING;
+        private enumJobLocalClientStatus _eJobLocalClientStatus = enumJobLocalClientStatus._eNoUpdate;
         private string _JobId = string.Empty;
         #endregion Private Member Variables
 

@@ -6,7 +6,7 @@ namespace NextGenDMClientSvc
     {
         #region Private Member Variables
         private bool _Status = false;
-        private enumSubClientCmds _eSubClientCmds = enumSubClientCmds.WEB_SVC_UKNOWNCMD;
+        private enumSubClientCmds _eSubClientCmds = enumSubClientCmds._eNone;
         /// <summary>
         /// No initializer, so the client type is the enum's zero value until the sender sets it.
         /// </summary>
@@ -26,7 +26,7 @@ namespace NextGenDMClientSvc
         public bool Status { get { return _Status;} set {_Status = value;} }
         public string SessionId { get { return _SessionId; } set { _SessionId = value; } }        
         /// <summary>
-        /// Stays WEB_SVC_UKNOWNCMD until the sender names a command.
+        /// Stays _eNone until the sender names a command.
         /// </summary>
         public enumSubClientCmds eSubClientCmds { get { return _eSubClientCmds;} set {_eSubClientCmds = value;} }
         public enumSubClientType eSubClientType { get { return _eSubClientType;} set {_eSubClientType = value;} }

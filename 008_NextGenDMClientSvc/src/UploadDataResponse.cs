@@ -4,15 +4,15 @@ namespace NextGenDMClientSvc
 {
     /// <summary>
     /// Reply to an upload. Status begins false, so success must be set explicitly. Job status
-    /// starts ACTIVE and client type COMPOSE_EDITOR.
+    /// starts _eNone and client type _eGeneral.
     /// </summary>
     public class UploadDataResponse
     {
         #region Private Member Variables
         private bool _Status = false;        
-        private enumSubClientType _eSubClientType = enumSubClientType.COMPOSE_EDITOR;
+        private enumSubClientType _eSubClientType = enumSubClientType._eGeneral;
         private string _JobId = string.Empty;
-        private enumJobExecutionStatus _eJobExecutionStatus = enumJobExecutionStatus.ACTIVE;
+        private enumJobExecutionStatus _eJobExecutionStatus = enumJobExecutionStatus._eNone;
         #endregion Private Member Variables
 
         #region Public Properties

@@ -953,6 +953,14 @@ namespace Rentadex.PackageAgent.NextGenDMClientService {
         /// <remarks/>
         [System.Runtime.Serialization.EnumMemberAttribute()]
         eLoggingLevelFive = 5,
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        eInfo = 6,
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        Production = 7,
     }
     
     /// <remarks/>
@@ -967,6 +975,22 @@ namespace Rentadex.PackageAgent.NextGenDMClientService {
         /// <remarks/>
         [System.Runtime.Serialization.EnumMemberAttribute()]
         _eSVMessages = 1,
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        eGetMessageToPopUp = 2,
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        RMsgNormal = 3,
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        RMsgUpdate = 4,
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        RMsgClose = 5,
         
         /// <remarks/>
         [System.Runtime.Serialization.EnumMemberAttribute()]
