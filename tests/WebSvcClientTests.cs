@@ -19,14 +19,14 @@ namespace DeviceManagement.Tests
     public class WebSvcClientTests
     {
         private const string Root = "/tmp/DeviceManagementTests.Client";
-        private static readonly string Packages = Path.Combine(Root, "Packages");
+        internal static readonly string Packages = Path.Combine(Root, "Packages");
         private static readonly byte[] Package = Enumerable.Range(0, 300000).Select(i => (byte)(i * 7)).ToArray();
 
         /// <summary>
         /// A machine with its program id and no node id yet (not registered), no jobs, and the
         /// packages given for the server to offer.
         /// </summary>
-        private static void NewMachine(params string[] packages)
+        internal static void NewMachine(params string[] packages)
         {
             if (Directory.Exists(Root))
                 Directory.Delete(Root, true);
@@ -45,7 +45,7 @@ namespace DeviceManagement.Tests
         /// its answer for the host, and the client's own lookups, run as root (the registry
         /// emulation's files are root's), reuse it.
         /// </summary>
-        private static InstallerHostTests.HostProcess StartServer(string packageFolder)
+        internal static InstallerHostTests.HostProcess StartServer(string packageFolder)
         {
             var server = new InstallerHostTests.HostProcess(typeof(ManagementServer.Program), WebSvcConfigHelper.GetRentadexDmProfileUrl() + " " + packageFolder);
             using (new ProxyUtilityTests.SignedInUser())
@@ -55,9 +55,9 @@ namespace DeviceManagement.Tests
             return server;
         }
 
-        private static string NodeId => RegistryHelper.GetValue(AppSettingsBase.RegistryRootLM + @"\OEAssetGUID")?.ToString();
+        internal static string NodeId => RegistryHelper.GetValue(AppSettingsBase.RegistryRootLM + @"\OEAssetGUID")?.ToString();
 
-        private static DownloadedJob[] StoredJobs => DmClientFileWrapper.LoadActiveJobs(AppSettingsBase.DataLocation + @"\ClientList.jobs").ToArray();
+        internal static DownloadedJob[] StoredJobs => DmClientFileWrapper.LoadActiveJobs(AppSettingsBase.DataLocation + @"\ClientList.jobs").ToArray();
 
         private static bool WaitForJob(WebSvcClassHelper client)
         {
