@@ -228,24 +228,10 @@ namespace Rentadex.PackageAgent.NextGenDMClientService {
         private System.Runtime.Serialization.ExtensionDataObject extensionDataField;
         
         [System.Runtime.Serialization.OptionalFieldAttribute()]
-        private string ArtifactIDField;
-        
-        [System.Runtime.Serialization.OptionalFieldAttribute()]
         private string CurrentVersionDetailsField;
-        
-        private bool IsManualField;
-        
-        [System.Runtime.Serialization.OptionalFieldAttribute()]
-        private string JobIdField;
         
         [System.Runtime.Serialization.OptionalFieldAttribute()]
         private string ProcessIDField;
-        
-        [System.Runtime.Serialization.OptionalFieldAttribute()]
-        private string ProfileNameField;
-        
-        [System.Runtime.Serialization.OptionalFieldAttribute()]
-        private string SessionIdField;
         
         private Rentadex.PackageAgent.NextGenDMClientService.enumSubClientType eSubClientTypeField;
         
@@ -256,19 +242,6 @@ namespace Rentadex.PackageAgent.NextGenDMClientService {
             }
             set {
                 this.extensionDataField = value;
-            }
-        }
-        
-        [System.Runtime.Serialization.DataMemberAttribute()]
-        public string ArtifactID {
-            get {
-                return this.ArtifactIDField;
-            }
-            set {
-                if ((object.ReferenceEquals(this.ArtifactIDField, value) != true)) {
-                    this.ArtifactIDField = value;
-                    this.RaisePropertyChanged("ArtifactID");
-                }
             }
         }
         
@@ -286,32 +259,6 @@ namespace Rentadex.PackageAgent.NextGenDMClientService {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
-        public bool IsManual {
-            get {
-                return this.IsManualField;
-            }
-            set {
-                if ((this.IsManualField.Equals(value) != true)) {
-                    this.IsManualField = value;
-                    this.RaisePropertyChanged("IsManual");
-                }
-            }
-        }
-        
-        [System.Runtime.Serialization.DataMemberAttribute()]
-        public string JobId {
-            get {
-                return this.JobIdField;
-            }
-            set {
-                if ((object.ReferenceEquals(this.JobIdField, value) != true)) {
-                    this.JobIdField = value;
-                    this.RaisePropertyChanged("JobId");
-                }
-            }
-        }
-        
-        [System.Runtime.Serialization.DataMemberAttribute()]
         public string ProcessID {
             get {
                 return this.ProcessIDField;
@@ -320,32 +267,6 @@ namespace Rentadex.PackageAgent.NextGenDMClientService {
                 if ((object.ReferenceEquals(this.ProcessIDField, value) != true)) {
                     this.ProcessIDField = value;
                     this.RaisePropertyChanged("ProcessID");
-                }
-            }
-        }
-        
-        [System.Runtime.Serialization.DataMemberAttribute()]
-        public string ProfileName {
-            get {
-                return this.ProfileNameField;
-            }
-            set {
-                if ((object.ReferenceEquals(this.ProfileNameField, value) != true)) {
-                    this.ProfileNameField = value;
-                    this.RaisePropertyChanged("ProfileName");
-                }
-            }
-        }
-        
-        [System.Runtime.Serialization.DataMemberAttribute()]
-        public string SessionId {
-            get {
-                return this.SessionIdField;
-            }
-            set {
-                if ((object.ReferenceEquals(this.SessionIdField, value) != true)) {
-                    this.SessionIdField = value;
-                    this.RaisePropertyChanged("SessionId");
                 }
             }
         }
@@ -394,9 +315,6 @@ namespace Rentadex.PackageAgent.NextGenDMClientService {
         
         [System.Runtime.Serialization.OptionalFieldAttribute()]
         private string LogDataField;
-        
-        [System.Runtime.Serialization.OptionalFieldAttribute()]
-        private string SessionIdField;
         
         private bool StatusField;
         
@@ -472,19 +390,6 @@ namespace Rentadex.PackageAgent.NextGenDMClientService {
                 if ((object.ReferenceEquals(this.LogDataField, value) != true)) {
                     this.LogDataField = value;
                     this.RaisePropertyChanged("LogData");
-                }
-            }
-        }
-        
-        [System.Runtime.Serialization.DataMemberAttribute()]
-        public string SessionId {
-            get {
-                return this.SessionIdField;
-            }
-            set {
-                if ((object.ReferenceEquals(this.SessionIdField, value) != true)) {
-                    this.SessionIdField = value;
-                    this.RaisePropertyChanged("SessionId");
                 }
             }
         }
@@ -690,15 +595,7 @@ namespace Rentadex.PackageAgent.NextGenDMClientService {
         private System.Runtime.Serialization.ExtensionDataObject extensionDataField;
         
         [System.Runtime.Serialization.OptionalFieldAttribute()]
-        private string FullPathField;
-        
-        [System.Runtime.Serialization.OptionalFieldAttribute()]
         private string JobIdField;
-        
-        [System.Runtime.Serialization.OptionalFieldAttribute()]
-        private string SessionIdField;
-        
-        private bool StatusField;
         
         [System.Runtime.Serialization.OptionalFieldAttribute()]
         private byte[] byDataField;
@@ -721,19 +618,6 @@ namespace Rentadex.PackageAgent.NextGenDMClientService {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
-        public string FullPath {
-            get {
-                return this.FullPathField;
-            }
-            set {
-                if ((object.ReferenceEquals(this.FullPathField, value) != true)) {
-                    this.FullPathField = value;
-                    this.RaisePropertyChanged("FullPath");
-                }
-            }
-        }
-        
-        [System.Runtime.Serialization.DataMemberAttribute()]
         public string JobId {
             get {
                 return this.JobIdField;
@@ -742,32 +626,6 @@ namespace Rentadex.PackageAgent.NextGenDMClientService {
                 if ((object.ReferenceEquals(this.JobIdField, value) != true)) {
                     this.JobIdField = value;
                     this.RaisePropertyChanged("JobId");
-                }
-            }
-        }
-        
-        [System.Runtime.Serialization.DataMemberAttribute()]
-        public string SessionId {
-            get {
-                return this.SessionIdField;
-            }
-            set {
-                if ((object.ReferenceEquals(this.SessionIdField, value) != true)) {
-                    this.SessionIdField = value;
-                    this.RaisePropertyChanged("SessionId");
-                }
-            }
-        }
-        
-        [System.Runtime.Serialization.DataMemberAttribute()]
-        public bool Status {
-            get {
-                return this.StatusField;
-            }
-            set {
-                if ((this.StatusField.Equals(value) != true)) {
-                    this.StatusField = value;
-                    this.RaisePropertyChanged("Status");
                 }
             }
         }
@@ -844,14 +702,9 @@ namespace Rentadex.PackageAgent.NextGenDMClientService {
         [System.NonSerializedAttribute()]
         private System.Runtime.Serialization.ExtensionDataObject extensionDataField;
         
-        [System.Runtime.Serialization.OptionalFieldAttribute()]
-        private string JobIdField;
-        
         private bool StatusField;
         
         private Rentadex.PackageAgent.NextGenDMClientService.enumJobExecutionStatus eJobExecutionStatusField;
-        
-        private Rentadex.PackageAgent.NextGenDMClientService.enumSubClientType eSubClientTypeField;
         
         [global::System.ComponentModel.BrowsableAttribute(false)]
         public System.Runtime.Serialization.ExtensionDataObject ExtensionData {
@@ -860,19 +713,6 @@ namespace Rentadex.PackageAgent.NextGenDMClientService {
             }
             set {
                 this.extensionDataField = value;
-            }
-        }
-        
-        [System.Runtime.Serialization.DataMemberAttribute()]
-        public string JobId {
-            get {
-                return this.JobIdField;
-            }
-            set {
-                if ((object.ReferenceEquals(this.JobIdField, value) != true)) {
-                    this.JobIdField = value;
-                    this.RaisePropertyChanged("JobId");
-                }
             }
         }
         
@@ -898,19 +738,6 @@ namespace Rentadex.PackageAgent.NextGenDMClientService {
                 if ((this.eJobExecutionStatusField.Equals(value) != true)) {
                     this.eJobExecutionStatusField = value;
                     this.RaisePropertyChanged("eJobExecutionStatus");
-                }
-            }
-        }
-        
-        [System.Runtime.Serialization.DataMemberAttribute()]
-        public Rentadex.PackageAgent.NextGenDMClientService.enumSubClientType eSubClientType {
-            get {
-                return this.eSubClientTypeField;
-            }
-            set {
-                if ((this.eSubClientTypeField.Equals(value) != true)) {
-                    this.eSubClientTypeField = value;
-                    this.RaisePropertyChanged("eSubClientType");
                 }
             }
         }
