@@ -36,22 +36,16 @@ namespace System.Management.Automation
 
     public class PSVariable
     {
-        public PSVariable(string name, object value)
-        {
-            Name = name;
-            Value = value;
-        }
-
         public string Name { get; }
 
-        public object Value { get; set; }
+        public object Value { get; }
     }
 
     public class InvocationInfo
     {
-        public int ScriptLineNumber { get; set; }
+        public int ScriptLineNumber { get; }
 
-        public int OffsetInLine { get; set; }
+        public int OffsetInLine { get; }
     }
 
     public class ErrorRecord
@@ -61,10 +55,6 @@ namespace System.Management.Automation
 
     public class RuntimeException : Exception
     {
-        public RuntimeException(string message) : base(message)
-        {
-        }
-
         public ErrorRecord ErrorRecord { get; } = new ErrorRecord();
     }
 

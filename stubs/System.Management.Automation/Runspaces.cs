@@ -122,10 +122,7 @@ namespace System.Management.Automation.Runspaces
     {
         public Command(string command)
         {
-            CommandText = command;
         }
-
-        public string CommandText { get; }
 
         public CommandParameterCollection Parameters { get; } = new CommandParameterCollection();
     }

@@ -78,9 +78,11 @@ namespace TaskScheduler
         }
     }
 
-    public sealed class Task : IDisposable
+    public sealed class Task
     {
         private readonly string _file;
+
+        private string _accountName;
 
         internal Task(string file)
         {
@@ -97,14 +99,12 @@ namespace TaskScheduler
 
         public TaskFlags Flags { get; set; }
 
-        public string AccountName { get; private set; }
-
         public List<Trigger> Triggers { get; } = new List<Trigger>();
 
         /// <summary>An empty account name with a null password runs the task as the local system account.</summary>
         public void SetAccountInformation(string accountName, string password)
         {
-            AccountName = accountName;
+            _accountName = accountName;
         }
 
         public void Save()
@@ -117,17 +117,13 @@ namespace TaskScheduler
                 "Flags=" + Flags,
                 "MaxRunTime=" + MaxRunTime,
                 "Priority=" + Priority,
-                "AccountName=" + AccountName
+                "AccountName=" + _accountName
             };
             lines.AddRange(Triggers.Select(t => "Trigger=" + t));
             File.WriteAllLines(_file, lines);
         }
 
         public void Close()
-        {
-        }
-
-        public void Dispose()
         {
         }
     }
