@@ -4,8 +4,9 @@
 // that the client calls; it supports no other. It answers from what it is given: each machine that
 // registers gets a node id of its own; each .pak file of the package folder at its start is a job,
 // offered at each check-in of a node until that node reports it downloaded, with a download URL that
-// it serves itself (under /packages/ on the service's host and port, whole or by range); the statuses, versions and
-// inventories it receives are kept and printed, one line each.
+// it serves itself (under /packages/ on the service's host and port, whole or by range); the statuses
+// it receives are kept (JobInformation answers from them) and, with the versions and inventories, printed,
+// one line each.
 //   mono ManagementServer.exe <service URL, ".../ws"> [package folder]
 // ENTER stops it.
 using System;
