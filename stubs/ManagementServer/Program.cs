@@ -219,8 +219,10 @@ namespace ManagementServer
 
         /// <summary>
         /// Serves the package folder's files: GET sends one, or the range of it asked for; HEAD
-        /// answers whether it is there, with no length (the client checks the free disk space for a
-        /// package of a known length through WMI, which Mono lacks: it reads no space at all).
+        /// answers whether it is there, with no length, unlike a plain file server: the client wants
+        /// twice a known length free on disk and reads the free space through WMI, which Mono lacks
+        /// (it reads 0), so under Mono it cancels every package whose length it is given. (Chunked:
+        /// left alone, the listener would send a length of 0.)
         /// </summary>
         private static void Serve(HttpListener listener, string folder)
         {
