@@ -4,8 +4,9 @@
 // that the client calls; it supports no other. It answers from what it is given: each machine that
 // registers gets a node id of its own; each .pak file of the package folder at its start is a job,
 // offered at each check-in of a node until that node reports it downloaded, with a download URL that
-// it serves itself (under /packages/ on the service's host and port, whole or by range); the statuses, versions and
-// inventories it receives are kept and printed, one line each.
+// it serves itself (under /packages/ on the service's host and port, whole or by range); the statuses
+// it receives are kept (JobInformation answers from them) and, with the versions and inventories, printed,
+// one line each.
 //   mono ManagementServer.exe <service URL, ".../ws"> [package folder]
 // ENTER stops it.
 using System;
@@ -218,8 +219,10 @@ namespace ManagementServer
 
         /// <summary>
         /// Serves the package folder's files: GET sends one, or the range of it asked for; HEAD
-        /// answers whether it is there, with no length (the client checks the free disk space for a
-        /// package of a known length through WMI, which Mono lacks: it reads no space at all).
+        /// answers whether it is there, with no length, unlike a plain file server: the client wants
+        /// twice a known length free on disk and reads the free space through WMI, which Mono lacks
+        /// (it reads 0), so under Mono it cancels every package whose length it is given. (Chunked:
+        /// left alone, the listener would send a length of 0.)
         /// </summary>
         private static void Serve(HttpListener listener, string folder)
         {
