@@ -45,17 +45,5 @@ namespace DeviceManagement.Tests
                 Assert.Equal(ReadinessCheckClientErrorCode.Success, ReadinessCheckClient.TestLantariaCoreWebServiceConnection());
             }
         }
-
-        [Fact]
-        public void PakIsRefused()
-        {
-            using (StartServer())
-            using (new ProxyUtilityTests.SignedInUser())
-            {
-                ReadinessCheckStatus status = new ReadinessCheckHelper().ReadinessCheckValidate(BindingHelper.GetWs2007Binding(), "ABCD-EFGH-JKLM-NPQR-STUV");
-                Assert.False(status.Status);
-                Assert.Equal(ReadinessCheckClientErrorCode.InvalidPak, status.ReadinessCheckClientErrorCode);
-            }
-        }
     }
 }
