@@ -734,10 +734,10 @@ namespace NextGenDMClientWebSvc
                     if (File.Exists(fullFileName))
                     {
                         // folderName is the name of the file's immediate parent folder. For
-                        // example, for C:\Data\InWork\1234\pkg.pak the parts are C:, Data, InWork,
-                        // 1234 and the folder is "1234". The archive keeps that same per-job
+                        // example, for C:\Data\InWork\1234\pkg.pak (or /Data/InWork/1234\pkg.pak under
+                        // Mono) the folder is "1234". The archive keeps that same per-job
                         // folder name.
-                        var parts = fullFileName.Substring(0, fullFileName.LastIndexOf('\\')).Split('\\');
+                        var parts = fullFileName.Substring(0, fullFileName.LastIndexOfAny(new[] { '\\', '/' })).Split('\\', '/');
                         var folderName = parts[parts.Length - 1];
 
                         // Files under any folder named ScheduledFiles are never archived, deleted
