@@ -98,7 +98,7 @@ namespace NextGenDMClientSvc
         }
 
         /// <summary>
-        /// Records the status that the caller reports in the stored job. A finished run is reported
+        /// Records the status that the caller reports in the stored job. A finished run (executed or installed) is reported
         /// to the server (the job's files archived) and the job made inactive, as the job list's
         /// cleanup does with it; a job left with another status counts as a run that timed out.
         /// </summary>
@@ -119,7 +119,8 @@ namespace NextGenDMClientSvc
                 PayloadStatusCmds = _genFileParams.ePayloadStatus,
                 LogData = _genFileParams.LogData
             };
-            if ((job.JobExecutionStatus == enumJobExecutionStatus._eExecuteSuccess || job.JobExecutionStatus == enumJobExecutionStatus._eExecuteFailed)
+            if ((job.JobExecutionStatus == enumJobExecutionStatus._eExecuteSuccess || job.JobExecutionStatus == enumJobExecutionStatus._eExecuteFailed
+                 || job.JobExecutionStatus == enumJobExecutionStatus._eInstallerSuccess || job.JobExecutionStatus == enumJobExecutionStatus._eInstallerFailure)
                 && webSvcClassHelper.ClientStatusComplete(job))
                 job.Deactivate();
             return webSvcClassHelper.SaveDownloadJob(job);

@@ -98,6 +98,12 @@ namespace LANTARIAReadinessCheck.LantariaCoreWebService {
         
         [System.Runtime.Serialization.EnumMemberAttribute()]
         _eUploadFailed = 11,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        _eInstallerSuccess = 12,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        _eInstallerFailure = 13,
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
