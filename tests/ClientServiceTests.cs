@@ -95,6 +95,49 @@ namespace DeviceManagement.Tests
             }
         }
 
+        /// <summary>The service's readiness timers, fired at once rather than after their delays.</summary>
+        private sealed class ReadinessTimer : NextGenDMClientSvc.ReadinessCheckTimer
+        {
+            public void Fire() => ReadinessCheckTimerHandler(null);
+        }
+
+        private sealed class PopupTimer : NextGenDMClientSvc.ReadinessShowPopupTimer
+        {
+            public void Fire() => ReadinessCheckPopupTimerHandler(null);
+        }
+
+        [Fact]
+        public void TheReadinessCheckStartsTheClientWithTheInstallersPakAndThenTheHtaPage()
+        {
+            WebSvcClientTests.NewMachine();
+            // The two Windows tools of the settings: scripts that record how they were started, in a folder
+            // that the signed-in user may write.
+            var bin = Path.GetDirectoryName(AppSettingsBase.ReadinessCheckClientApplicationName);
+            var started = Path.Combine(bin, "started.txt");
+            Directory.CreateDirectory(bin);
+            foreach (var tool in new[] { AppSettingsBase.ReadinessCheckClientApplicationName, AppSettingsBase.HtaApplicationName })
+                File.WriteAllText(tool, "#!/bin/sh\necho \"$0 $*\" >> " + started + "\n");
+            System.Diagnostics.Process.Start("chmod", "777 " + bin + " " + AppSettingsBase.ReadinessCheckClientApplicationName + " " + AppSettingsBase.HtaApplicationName).WaitForExit();
+            using (WebSvcClientTests.StartServer(null))
+            {
+                new NextGenDMClientWebSvc.WebSvcClassHelper().ScanNow(true);
+                // As the installer stores the PAK: waiting to be validated.
+                RegistryHelper.SetValue(AppSettingsBase.ReadinessCheckRegistry + @"\PAK", "ABCD-1234", RegistryValueKind.String);
+                RegistryHelper.SetValue(AppSettingsBase.ReadinessCheckRegistry + @"\PAK_status", "0", RegistryValueKind.String);
+
+                // The silent check looks up its way to the readiness server: as a signed-in user (see StartServer).
+                using (new ProxyUtilityTests.SignedInUser())
+                {
+                    new ReadinessTimer().Fire();
+                }
+                var client = AppSettingsBase.ReadinessCheckClientApplicationName + " /rcval 3f2504e0-4f89-11d3-9a0c-0305e82c3301 /name ActivationCode /value ABCD-1234";
+                Assert.True(SpinWait.SpinUntil(() => File.Exists(started) && File.ReadAllText(started).Contains(client), TimeSpan.FromSeconds(10)));
+                new PopupTimer().Fire();
+                var hta = AppSettingsBase.HtaApplicationName + " " + AppSettingsBase.ReadinessCheckApplicationName;
+                Assert.True(SpinWait.SpinUntil(() => File.ReadAllText(started).Contains(hta), TimeSpan.FromSeconds(10)));
+            }
+        }
+
         [Fact]
         public void WhenTheManagementServerCantBeReachedTheAgentIsToldThatNoUpdateIsThere()
         {

@@ -1,13 +1,12 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.ServiceModel;
-using System.Threading.Tasks;
+using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using ObtaTo;
+using RENTADEX.Configuration;
 using RENTADEX.Logging;
 using RENTADEX.Utility;
 using Rentadex.PackageAgent.NextGenDMClientService;
@@ -15,63 +14,24 @@ using Xunit;
 
 namespace DeviceManagement.Tests
 {
-    /// <summary>ObtaTo's "Execute Package" form, with the folders and the service endpoint of tests/App.config.</summary>
-    public class RunJobTests : IDisposable
+    /// <summary>
+    /// ObtaTo's "Execute Package" form, with the folders and the service endpoint of tests/App.config: the
+    /// client service (008) that ClientServiceTests start, whose folders and registry key ObtaTo reads.
+    /// </summary>
+    public class RunJobTests
     {
         private const string Root = "/tmp/DeviceManagementTests.Client";
         private const string AssetGuid = "5f0c6f1e-0b4e-4c3a-9d55-3a1f2f7d0c11";
         private static readonly string Archive = Root + "/ArchiveFiles/";
         private static readonly string Download = Path.Combine(Root, "PublicDownload");
 
-        /// <summary>The local service (008) as RunJob's client sees it: records the jobs it is told to run again.</summary>
-        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, UseSynchronizationContext = false)]
-        private sealed class LocalService : IClientServiceSubscription
-        {
-            public readonly List<string> Completed = new List<string>();
-
-            public void UpdateJobStatusComplete(string fileName, string jobId, bool reActivateJob) => Completed.Add(fileName + "|" + jobId + "|" + reActivateJob);
-            public Task UpdateJobStatusCompleteAsync(string fileName, string jobId, bool reActivateJob) => throw new NotSupportedException();
-            public string helloWorld() => throw new NotSupportedException();
-            public Task<string> helloWorldAsync() => throw new NotSupportedException();
-            public GeneralFileParams isUpdateAvailable(SubscribedClientRequest r) => throw new NotSupportedException();
-            public Task<GeneralFileParams> isUpdateAvailableAsync(SubscribedClientRequest r) => throw new NotSupportedException();
-            public SubscribedClientResponse checkForUpdates(SubscribedClientRequest r) => throw new NotSupportedException();
-            public Task<SubscribedClientResponse> checkForUpdatesAsync(SubscribedClientRequest r) => throw new NotSupportedException();
-            public bool executeSetupPackage(GeneralFileParams p) => throw new NotSupportedException();
-            public Task<bool> executeSetupPackageAsync(GeneralFileParams p) => throw new NotSupportedException();
-            public string createSession() => throw new NotSupportedException();
-            public Task<string> createSessionAsync() => throw new NotSupportedException();
-            public string openSession(SubscribedClientRequest r) => throw new NotSupportedException();
-            public Task<string> openSessionAsync(SubscribedClientRequest r) => throw new NotSupportedException();
-            public bool closeSession(SubscribedClientRequest r) => throw new NotSupportedException();
-            public Task<bool> closeSessionAsync(SubscribedClientRequest r) => throw new NotSupportedException();
-            public bool packageStatus(GeneralFileParams p) => throw new NotSupportedException();
-            public Task<bool> packageStatusAsync(GeneralFileParams p) => throw new NotSupportedException();
-            public UploadDataResponse uploadPackage(UploadDataRequest r) => throw new NotSupportedException();
-            public Task<UploadDataResponse> uploadPackageAsync(UploadDataRequest r) => throw new NotSupportedException();
-            public _RemoteDataObject[] clientSvcData(SubscribedClientRequest r) => throw new NotSupportedException();
-            public Task<_RemoteDataObject[]> clientSvcDataAsync(SubscribedClientRequest r) => throw new NotSupportedException();
-            public bool clientSvcDataClear(SubscribedClientRequest r) => throw new NotSupportedException();
-            public Task<bool> clientSvcDataClearAsync(SubscribedClientRequest r) => throw new NotSupportedException();
-            public UploadDataResponse updateClientData(UploadDataRequest r) => throw new NotSupportedException();
-            public Task<UploadDataResponse> updateClientDataAsync(UploadDataRequest r) => throw new NotSupportedException();
-            public SubscribedClientResponse resetVersions(SubscribedClientRequest r) => throw new NotSupportedException();
-            public Task<SubscribedClientResponse> resetVersionsAsync(SubscribedClientRequest r) => throw new NotSupportedException();
-            public string GetProgramItemInfo(Guid g, string name) => throw new NotSupportedException();
-            public Task<string> GetProgramItemInfoAsync(Guid g, string name) => throw new NotSupportedException();
-            public void LaunchProcess(string fileName, string args) => throw new NotSupportedException();
-            public Task LaunchProcessAsync(string fileName, string args) => throw new NotSupportedException();
-            public bool TestConnection() => throw new NotSupportedException();
-            public Task<bool> TestConnectionAsync() => throw new NotSupportedException();
-        }
-
         /// <summary>
-        /// Two packages archived by the service (7001 this machine's, with its status in the job list; 7002
-        /// not in the list), a folder without a package, and a job of another machine for 7002.
+        /// Two packages archived as the service leaves them (7001 this machine's, with its status in the job
+        /// list; 7002 not in the list), a folder without a package, and a job of another machine for 7002.
         /// </summary>
-        public RunJobTests()
+        private static void ArchivedByHand()
         {
-            Dispose();
+            WebSvcClientTests.NewMachine();
             foreach (var job in new[] { "7001/First.pak", "7002/Second.pak", "7003/readme.txt" })
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(Archive, job)));
@@ -84,15 +44,7 @@ namespace DeviceManagement.Tests
                 "<DownloadJob><ActiveJob>False</ActiveJob><oeassetid>" + AssetGuid + "</oeassetid><jobid>7001</jobid><filename>First.pak</filename><jobexecutionstatus>_eExecuteSuccess</jobexecutionstatus></DownloadJob>" +
                 "<DownloadJob><ActiveJob>False</ActiveJob><oeassetid>00000000-0000-0000-0000-000000000009</oeassetid><jobid>7002</jobid><filename>Second.pak</filename><jobexecutionstatus>_eExecuteFailed</jobexecutionstatus></DownloadJob>" +
                 "</DownloadedJobs>");
-            RegistryHelper.SetValue(@"HKEY_CURRENT_USER\Software\DeviceManagementTests\ObtaTo\OEAssetGUID", AssetGuid, RegistryValueKind.String);
-        }
-
-        public void Dispose()
-        {
-            if (Directory.Exists(Root))
-            {
-                Directory.Delete(Root, true);
-            }
+            RegistryHelper.SetValue(AppSettingsBase.RegistryRootLM + @"\OEAssetGUID", AssetGuid, RegistryValueKind.String);
         }
 
         private static DataGridView Grid(RunJob form) => (DataGridView)form.Controls["dgJobs"];
@@ -110,37 +62,61 @@ namespace DeviceManagement.Tests
             ((Button)form.Controls["btnRunJob"]).PerformClick();
         }
 
-        [Fact]
-        public void RecentJobsAreListedAndTheRunButtonHandsThePackageBackToTheService()
+        private static void Service(NextGenDMClientSvc.NextGen_ClientService service, string handler, params object[] args)
         {
-            var service = new LocalService();
-            var host = new ServiceHost(service);
-            host.AddServiceEndpoint(typeof(IClientServiceSubscription), new BasicHttpBinding(), "http://localhost:18601/NextGenDMClientService");
-            host.Open();
-            try
+            typeof(NextGenDMClientSvc.NextGen_ClientService).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, args);
+        }
+
+        [Fact]
+        public void APackageTheServiceInstalledIsArchivedListedAndOfferedAgainByTheRunButton()
+        {
+            WebSvcClientTests.NewMachine("First.pak");
+            using (var server = WebSvcClientTests.StartServer(WebSvcClientTests.Packages))
             {
-                using (var form = new RunJob())
+                var service = new NextGenDMClientSvc.NextGen_ClientService();
+                Service(service, "OnStart", new object[] { new string[0] });
+                try
                 {
-                    form.Show();
-                    Assert.Equal(new[] { "7001 First.pak _eExecuteSuccess", "7002 Second.pak " }, Listed(form));
+                    server.WaitForLine("Offered job 1 (First.pak)");
+                    server.WaitForLine("Status of job 1 from node " + WebSvcClientTests.NodeId + ": _eDownloadComplete 100%");
+                    var client = new ClientServiceSubscriptionClient();
+                    var agent = new SubscribedClientRequest { ProcessID = "4711", eSubClientType = enumSubClientType._eDMPackAgent };
+                    GeneralFileParams job = null;
+                    Assert.True(SpinWait.SpinUntil(() => (job = client.isUpdateAvailable(agent)).Status, TimeSpan.FromSeconds(30)));
 
-                    Run(form, "7001");
+                    // The agent reports an installer package's success: the server gets it, the job is closed
+                    // and its package archived in the job's folder.
+                    job.eJobExecutionStatus = enumJobExecutionStatus._eInstallerSuccess;
+                    job.LogData = "installer log";
+                    Assert.True(client.packageStatus(job));
+                    server.WaitForLine("Status of job 1 from node " + WebSvcClientTests.NodeId + ": _eDownloadComplete 100%, _eInstallerSuccess, , log: installer log");
+                    Assert.False(client.isUpdateAvailable(agent).Status);
+                    Assert.True(File.Exists(Path.Combine(Archive, "1", "First.pak")));
 
-                    Assert.True(File.Exists(Path.Combine(Download, "7001", "First.pak")));
-                    Assert.False(Directory.Exists(Path.Combine(Archive, "7001")));
-                    Assert.Equal(new[] { Archive + "\\First.pak|7001|True" }, service.Completed);
-                    Assert.Equal(new[] { "7002 Second.pak " }, Listed(form));
+                    using (var form = new RunJob())
+                    {
+                        form.Show();
+                        Assert.Equal(new[] { "1 First.pak _eInstallerSuccess" }, Listed(form));
+
+                        Run(form, "1");
+
+                        Assert.Empty(Listed(form));
+                    }
+                    job = client.isUpdateAvailable(agent);
+                    Assert.Equal(new object[] { true, "1", enumJobExecutionStatus._eNone }, new object[] { job.Status, job.JobId, job.eJobExecutionStatus });
+                    Assert.True(File.Exists(job.FullPath), job.FullPath);
                 }
-            }
-            finally
-            {
-                host.Close();
+                finally
+                {
+                    Service(service, "OnStop");
+                }
             }
         }
 
         [Fact]
         public void WhenTheServiceIsNotReachableThePackageIsMovedBackAndTheErrorLogged()
         {
+            ArchivedByHand();
             // Mono writes the event log to files in this folder.
             var eventLog = Path.Combine(Root, "EventLog");
             var cachedLog = typeof(EventLogger).GetField("_log", BindingFlags.NonPublic | BindingFlags.Static);
@@ -151,6 +127,7 @@ namespace DeviceManagement.Tests
                 using (var form = new RunJob())
                 {
                     form.Show();
+                    Assert.Equal(new[] { "7001 First.pak _eExecuteSuccess", "7002 Second.pak " }, Listed(form));
                     Run(form, "7002");
 
                     Assert.True(File.Exists(Path.Combine(Archive, "7002", "Second.pak")));

@@ -90,6 +90,7 @@ namespace DeviceManagement.Tests
                 Assert.Equal(new object[] { "1", false, enumJobExecutionStatus._eExecuteFailed }, new object[] { job.JobId, job.ActiveJob, job.JobExecutionStatus });
                 Assert.False(StoredJobs.Single().ActiveJob);
                 Assert.False(File.Exists(Path.Combine(AppSettingsBase.PublicDownloadLocation, "1", "Tools.pak")));
+                Assert.Equal(Package, File.ReadAllBytes(Path.Combine(AppSettingsBase.ArchieveLocation, "1", "Tools.pak")));
             }
         }
 
