@@ -20,12 +20,12 @@ namespace DeviceManagement.Tests
     public class ClientServiceTests
     {
         private const string Address = "http://localhost:18501/NextGenDMClientService";
-        private static readonly SubscribedClientRequest Agent = new SubscribedClientRequest
+        internal static readonly SubscribedClientRequest Agent = new SubscribedClientRequest
         {
             ProcessID = "4711", eSubClientType = enumSubClientType._eDMPackAgent, CurrentVersionDetails = "1.2"
         };
 
-        private static void Run(NextGenDMClientSvc.NextGen_ClientService service, string handler, params object[] args)
+        internal static void Run(NextGenDMClientSvc.NextGen_ClientService service, string handler, params object[] args)
         {
             typeof(NextGenDMClientSvc.NextGen_ClientService).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, args);
         }

@@ -62,11 +62,6 @@ namespace DeviceManagement.Tests
             ((Button)form.Controls["btnRunJob"]).PerformClick();
         }
 
-        private static void Service(NextGenDMClientSvc.NextGen_ClientService service, string handler, params object[] args)
-        {
-            typeof(NextGenDMClientSvc.NextGen_ClientService).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, args);
-        }
-
         [Fact]
         public void APackageTheServiceInstalledIsArchivedListedAndOfferedAgainByTheRunButton()
         {
@@ -74,15 +69,14 @@ namespace DeviceManagement.Tests
             using (var server = WebSvcClientTests.StartServer(WebSvcClientTests.Packages))
             {
                 var service = new NextGenDMClientSvc.NextGen_ClientService();
-                Service(service, "OnStart", new object[] { new string[0] });
+                ClientServiceTests.Run(service, "OnStart", new object[] { new string[0] });
                 try
                 {
                     server.WaitForLine("Offered job 1 (First.pak)");
                     server.WaitForLine("Status of job 1 from node " + WebSvcClientTests.NodeId + ": _eDownloadComplete 100%");
                     var client = new ClientServiceSubscriptionClient();
-                    var agent = new SubscribedClientRequest { ProcessID = "4711", eSubClientType = enumSubClientType._eDMPackAgent };
                     GeneralFileParams job = null;
-                    Assert.True(SpinWait.SpinUntil(() => (job = client.isUpdateAvailable(agent)).Status, TimeSpan.FromSeconds(30)));
+                    Assert.True(SpinWait.SpinUntil(() => (job = client.isUpdateAvailable(ClientServiceTests.Agent)).Status, TimeSpan.FromSeconds(30)));
 
                     // The agent reports an installer package's success: the server gets it, the job is closed
                     // and its package archived in the job's folder.
@@ -90,7 +84,7 @@ namespace DeviceManagement.Tests
                     job.LogData = "installer log";
                     Assert.True(client.packageStatus(job));
                     server.WaitForLine("Status of job 1 from node " + WebSvcClientTests.NodeId + ": _eDownloadComplete 100%, _eInstallerSuccess, , log: installer log");
-                    Assert.False(client.isUpdateAvailable(agent).Status);
+                    Assert.False(client.isUpdateAvailable(ClientServiceTests.Agent).Status);
                     Assert.True(File.Exists(Path.Combine(Archive, "1", "First.pak")));
 
                     using (var form = new RunJob())
@@ -102,13 +96,13 @@ namespace DeviceManagement.Tests
 
                         Assert.Empty(Listed(form));
                     }
-                    job = client.isUpdateAvailable(agent);
+                    job = client.isUpdateAvailable(ClientServiceTests.Agent);
                     Assert.Equal(new object[] { true, "1", enumJobExecutionStatus._eNone }, new object[] { job.Status, job.JobId, job.eJobExecutionStatus });
                     Assert.True(File.Exists(job.FullPath), job.FullPath);
                 }
                 finally
                 {
-                    Service(service, "OnStop");
+                    ClientServiceTests.Run(service, "OnStop");
                 }
             }
         }
