@@ -83,7 +83,8 @@ namespace NextGenDMRemotingClass
     /// </summary>
     public class RemoteEvent : MarshalByRefObject
     {
-        private readonly RemoteEventCallback _target = null;
+        private RemoteEventCallback _target = null;
+        private static readonly List<RemoteEvent> _shims = new List<RemoteEvent>();
 
         private RemoteEvent(RemoteEventCallback target)
         {
@@ -100,7 +101,11 @@ namespace NextGenDMRemotingClass
         
         public void RemoteEventShim(System.Object sender, RemoteEventArgs e)
         {
-            _target(sender, e);
+            RemoteEventCallback target = _target;
+            if (target != null)
+            {
+                target(sender, e);
+            }
             System.Console.WriteLine("Forewarded event @ remoteevent.");
         }
         
@@ -108,11 +113,27 @@ namespace NextGenDMRemotingClass
         {
             // The hub receives a delegate to the shim rather than to the client's handler
             // directly.
-            return new RemoteEventCallback((new RemoteEvent(target)).RemoteEventShim);
+            RemoteEvent shim = new RemoteEvent(target);
+            lock (_shims)
+            {
+                _shims.Add(shim);
+            }
+            return new RemoteEventCallback(shim.RemoteEventShim);
         }
         
         public static RemoteEvent Remove(RemoteEventCallback target)
         {
+            lock (_shims)
+            {
+                RemoteEvent shim = _shims.Find(s => s._target != null && s._target.Equals(target));
+                if (shim != null)
+                {
+                    _shims.Remove(shim);
+                    shim._target -= target;
+                    System.Console.WriteLine("Removed event handler.");
+                    return shim;
+                }
+            }
             return new RemoteEvent(target, false);
         }
         
