@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 
 namespace NextGenDMRemotingClass
@@ -12,6 +13,9 @@ namespace NextGenDMRemotingClass
     public class RemoteEvent : MarshalByRefObject
     {
         readonly RemoteEventCallback _target;
+
+        // Shims handed out by Create, keyed by the client's handler, so Remove can return the bound one.
+        static readonly Dictionary<RemoteEventCallback, RemoteEvent> _shims = new Dictionary<RemoteEventCallback, RemoteEvent>();
 
         // Binding Constructor
         private RemoteEvent(RemoteEventCallback target)
@@ -38,12 +42,29 @@ namespace NextGenDMRemotingClass
         {
             // The returned delegate targets a RemoteEvent instance, so the service holds a
             // reference to the shim, not to the client's type.
-            return new RemoteEventCallback(new RemoteEvent(target).RemoteEventShim);
+            RemoteEvent shim = new RemoteEvent(target);
+            if (target != null)
+            {
+                lock (_shims) { _shims[target] = shim; }
+            }
+            return new RemoteEventCallback(shim.RemoteEventShim);
         }
 
         // Remove REMOTE BINDING
         public static RemoteEvent Remove(RemoteEventCallback target)
         {
+            if (target != null)
+            {
+                lock (_shims)
+                {
+                    RemoteEvent shim;
+                    if (_shims.TryGetValue(target, out shim))
+                    {
+                        _shims.Remove(target);
+                        return shim;
+                    }
+                }
+            }
             return new RemoteEvent(target, false);
         }
 
