@@ -118,9 +118,9 @@ namespace LANNEVAN.ProxyUtility
 
 		private static bool GotThruProxy(StringBuilder msg)
 		{
-			// Matches "400", "403" or "404" anywhere in the collected message text, for example
-			// "(403) Forbidden", so the whole log is searched and not just a status field.
-			Regex valid = new Regex("40[034]");
+			// Matches "(400)", "(403)" or "(404)" in the collected message text, as in the
+			// "(403) Forbidden" status text of a web exception message.
+			Regex valid = new Regex(@"\(40[034]\)");
 			return valid.IsMatch(msg.ToString());
 		}
 
@@ -458,6 +458,8 @@ namespace LANNEVAN.ProxyUtility
 
 			if (ProxyData.IsSystemAccount)
 			{
+				imp.ImpersonateUserEnd();
+				imp.Dispose();
 				return new ProxyData(url, ProxyData.IsSystemAccount, false, proxy, certificateCollection, msg);
 			}
 
