@@ -18,11 +18,11 @@ namespace NextGenDMClientWebSvc.BitsClasses
             {
              // it's possible that this method can be triggered during a BITS download, which may result in the 
              // existing DownloadHelper instance to fail
+                var newCopyManager = new CopyManager();
                 _copyManager.Dispose();
-                _copyManager = null;
 
-                // The field stays null when construction fails, and the exception is only logged.
-                _copyManager = new CopyManager();
+                // The existing manager is kept when construction fails, and the exception is only logged.
+                _copyManager = newCopyManager;
             }
             catch (Exception ex)
             {
