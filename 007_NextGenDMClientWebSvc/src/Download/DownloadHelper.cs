@@ -391,9 +391,11 @@ namespace NextGenDMClientWebSvc.Download
                     }
                     else
                     {
-                        // This branch leaves SyncProcessing and DownloadJobId set, unlike the
+                        // This branch clears SyncProcessing and DownloadJobId, like the
                         // other failure paths.
                         RaiseOnDownloadFailed(localEventArgs);
+                        SyncProcessing = false;
+                        DownloadJobId = 0;
                     }
                 }
                 else if (localEventArgs.DownloadType == DownloadType.Web && localEventArgs.DownloadUrl == _currentUrl &&
