@@ -158,10 +158,11 @@ namespace NextGenDMClientWebSvc.Download
                 }
             };
             powerShell.Start();
-            // Stderr is read to the end before stdout, so a script that fills the stdout pipe
-            // first can block both processes.
-            var errOutput = powerShell.StandardError.ReadToEnd();
+            // Stderr is read in the background while stdout is read, so neither pipe can fill
+            // up and block the script.
+            var errOutputTask = powerShell.StandardError.ReadToEndAsync();
             var output = powerShell.StandardOutput.ReadToEnd();
+            var errOutput = errOutputTask.Result;
             powerShell.WaitForExit();
             return output + errOutput;
         }
