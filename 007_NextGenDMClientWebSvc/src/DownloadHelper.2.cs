@@ -366,6 +366,8 @@ namespace NextGenDMClientWebSvc
                     else
                     {
                         RaiseOnDownloadFailed(args);
+                        SyncProcessing = false;
+                        DownloadJobId = 0;
                     }
                 }
                 else if (args.DownloadType == DownloadType.Web && args.DownloadUrl == _currentUrl &&
