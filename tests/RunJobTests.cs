@@ -39,7 +39,8 @@ namespace DeviceManagement.Tests
             }
             Directory.CreateDirectory(Download);
             // As 007's DmClientFileWrapper writes it.
-            File.WriteAllText(Path.Combine(Root, "ClientList.jobs"),
+            Directory.CreateDirectory(AppSettingsBase.DataLocation);
+            File.WriteAllText(Path.Combine(AppSettingsBase.DataLocation, "ClientList.jobs"),
                 "<?xml version=\"1.0\" encoding=\"utf-8\"?><DownloadedJobs>" +
                 "<DownloadJob><ActiveJob>False</ActiveJob><oeassetid>" + AssetGuid + "</oeassetid><jobid>7001</jobid><filename>First.pak</filename><jobexecutionstatus>_eExecuteSuccess</jobexecutionstatus></DownloadJob>" +
                 "<DownloadJob><ActiveJob>False</ActiveJob><oeassetid>00000000-0000-0000-0000-000000000009</oeassetid><jobid>7002</jobid><filename>Second.pak</filename><jobexecutionstatus>_eExecuteFailed</jobexecutionstatus></DownloadJob>" +

@@ -141,16 +141,15 @@ namespace NextGenDMClientWebSvc
             try
             {
                 // The name must be an absolute path or URI, because a relative string makes the
-                // Uri constructor throw, which is caught and gives an empty list. AbsolutePath
-                // escapes characters such as spaces as %20, so a path containing them may look
-                // missing.
+                // Uri constructor throw, which is caught and gives an empty list. LocalPath
+                // gives the unescaped file-system path.
                 Uri fUri = new Uri(jobFileName);
-                if (!File.Exists(fUri.AbsolutePath))
+                if (!File.Exists(fUri.LocalPath))
                 {
                     return retList;
                 }
                 var xDoc = new XmlDocument();
-                xDoc.Load(fUri.AbsolutePath);
+                xDoc.Load(fUri.LocalPath);
                 XmlElement root = xDoc.DocumentElement;
                 if (root != null)
                     foreach (XmlElement xnode in root.ChildNodes)
@@ -282,9 +281,8 @@ namespace NextGenDMClientWebSvc
         }
 
         /// <summary>
-        /// Overwrites the whole file with the given list, so jobs not in the list are lost. The
-        /// return value is false on every path, so callers can't learn from it whether the save
-        /// worked.
+        /// Overwrites the whole file with the given list, so jobs not in the list are lost. Returns
+        /// true when the file was written.
         /// </summary>
         public static bool SaveDownloadJobs(List<DownloadedJob> jobList, string jobFileName)
         {
@@ -296,10 +294,11 @@ namespace NextGenDMClientWebSvc
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(jobFileName));
                 }
-                // XmlTextWriter truncates the file on open. A failure partway through logs the
-                // error and leaves a partly written file, which the next load may read only in
-                // part or not at all.
-                using (XmlTextWriter writer = new XmlTextWriter(jobFileName, System.Text.Encoding.UTF8))
+                // The list is written to a temporary file first and copied over the job file only
+                // when complete. A failure partway through logs the error and leaves the job file
+                // as it was.
+                string tmpFileName = jobFileName + ".tmp";
+                using (XmlTextWriter writer = new XmlTextWriter(tmpFileName, System.Text.Encoding.UTF8))
                 {
                     writer.Formatting = System.Xml.Formatting.Indented;
                     try
@@ -399,8 +398,12 @@ namespace NextGenDMClientWebSvc
                     catch (Exception ex)
                     {
                         EventLogger.WriteEvent_Error(ex + "Error while updating jobs to an file");
+                        return false;
                     }
                 }
+                File.Copy(tmpFileName, jobFileName, true);
+                File.Delete(tmpFileName);
+                return true;
             }
             catch (Exception ex)
             {
