@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -277,6 +278,12 @@ namespace NextGenDMClientWebSvc
                     EventLogger.WriteError(new LANNEVAN.Logger.LogMessage() { Message = verificationMsg });
                     return Tuple.Create(false, verificationMsg);
                 }
+                if (IsFileSignatureValid(fileName) == false)
+                {
+                    verificationMsg = string.Format("Signature of {0} could not be verified. Kindly contact Tech support for further assistance.", fileName);
+                    EventLogger.WriteError(new LANNEVAN.Logger.LogMessage() { Message = verificationMsg });
+                    return Tuple.Create(false, verificationMsg);
+                }
                 X509Certificate2 digCert = new X509Certificate2(X509Certificate.CreateFromSignedFile(fileName));
                 X509Chain certificateChainInfo = new X509Chain();                    
                 certificateChainInfo.ChainPolicy.RevocationFlag = X509RevocationFlag.EntireChain;
@@ -330,6 +337,56 @@ namespace NextGenDMClientWebSvc
                 verificationMsg = string.Format("Filename: {0}, Error at the time of Signature Validation.", fileName);
                 EventLogger.WriteError(new LANNEVAN.Logger.LogMessage() { Message = verificationMsg + ex.ToString() });
                 return Tuple.Create(false, verificationMsg);
+            }
+        }
+
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+        private struct WinTrustFileInfo
+        {
+            public uint cbStruct;
+            public string pcwszFilePath;
+            public IntPtr hFile;
+            public IntPtr pgKnownSubject;
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        private struct WinTrustData
+        {
+            public uint cbStruct;
+            public IntPtr pPolicyCallbackData;
+            public IntPtr pSIPClientData;
+            public uint dwUIChoice;
+            public uint fdwRevocationChecks;
+            public uint dwUnionChoice;
+            public IntPtr pFile;
+            public uint dwStateAction;
+            public IntPtr hWVTStateData;
+            public IntPtr pwszURLReference;
+            public uint dwProvFlags;
+            public uint dwUIContext;
+        }
+
+        [DllImport("wintrust.dll", CharSet = CharSet.Unicode)]
+        private static extern int WinVerifyTrust(IntPtr hwnd, ref Guid pgActionID, ref WinTrustData pWVTData);
+
+        /// <summary>
+        /// Checks the file's Authenticode signature against its current contents, without UI.
+        /// </summary>
+        private static bool IsFileSignatureValid(string fileName)
+        {
+            Guid action = new Guid("00AAC56B-CD44-11d0-8CC2-00C04FC295EE");
+            WinTrustFileInfo fileInfo = new WinTrustFileInfo { cbStruct = (uint)Marshal.SizeOf(typeof(WinTrustFileInfo)), pcwszFilePath = fileName };
+            IntPtr pFile = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(WinTrustFileInfo)));
+            try
+            {
+                Marshal.StructureToPtr(fileInfo, pFile, false);
+                WinTrustData data = new WinTrustData { cbStruct = (uint)Marshal.SizeOf(typeof(WinTrustData)), dwUIChoice = 2, fdwRevocationChecks = 0, dwUnionChoice = 1, pFile = pFile, dwStateAction = 0 };
+                return WinVerifyTrust(IntPtr.Zero, ref action, ref data) == 0;
+            }
+            finally
+            {
+                Marshal.DestroyStructure(pFile, typeof(WinTrustFileInfo));
+                Marshal.FreeHGlobal(pFile);
             }
         }
 
