@@ -13,7 +13,7 @@ namespace LANNEVAN.ProxyUtility
         Interactive = 2,
         Batch = 4,
         Network = 3,
-        NetworkClearText = 0,
+        NetworkClearText = 8,
         Service = 5,
         Unlock = 7,
         NewCredentials = 9
@@ -127,6 +127,7 @@ namespace LANNEVAN.ProxyUtility
         /// cb must hold the struct size before use. Field order must match the native layout
         /// exactly.
         /// </summary>
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
         internal struct STARTUPINFO
         {
             public int cb;
@@ -136,6 +137,7 @@ namespace LANNEVAN.ProxyUtility
             public int dwX;
             public int dwY;
             public int dwXSize;
+            public int dwYSize;
             public int dwXCountChars;
             public int dwYCountChars;
             public int dwFillAttribute;
