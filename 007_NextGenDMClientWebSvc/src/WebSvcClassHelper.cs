@@ -2184,11 +2184,11 @@ namespace NextGenDMClientWebSvc
                                 var genUpdateResponse = xCoreWebService.CheckInAnyUpdateAvailable2(CurrentMachine,
                                     updateJob);
 
-                                // Both a failed call and an empty status are treated as "nothing
-                                // to do", and local jobs are cleaned up. A failure that still
-                                // carries a true status is instead reported as a connection error
-                                // just below.
-                                if (!genUpdateResponse._Success && !genUpdateResponse._genUpdateObj._Status)
+                                // An empty status is treated as "nothing to do", whether or not
+                                // the call succeeded, and local jobs are cleaned up. A failure
+                                // that still carries a true status is instead reported as a
+                                // connection error just below.
+                                if (!genUpdateResponse._genUpdateObj._Status)
                                 {
                                     msg = RemoteMessageMediator.Now + ": No Update available, check back later!";
                                     displayMessageHandler.QueueMessage(msg);
