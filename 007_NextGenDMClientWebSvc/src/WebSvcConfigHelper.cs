@@ -836,13 +836,13 @@ namespace NextGenDMClientWebSvc
         {
             try
             {
-                Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(AppSettingsBase.RegistryRootLM);
+                Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(AppSettingsBase.RegistryRootLM, true);
                 if (regKey != null)
                 {
                     if (enable)
                     {
-                        // The key is opened read-only. The value read here is thrown away, and the
-                        // SetValue that follows throws, which the empty catch swallows.
+                        // The key is opened writable. The value read here is thrown away, and any
+                        // error from the SetValue that follows is swallowed by the empty catch.
                         regKey.GetValue(AgentAdvancedLockSettings, "1");
                         regKey.SetValue(AgentAdvancedRunHidden, "1");
                     }
