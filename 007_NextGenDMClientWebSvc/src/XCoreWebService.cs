@@ -122,6 +122,14 @@ namespace NextGenDMClientWebSvc
                     };
                     var logger = new EventLogger();
                     logger.WriteError(msg);
+                    try
+                    {
+                        Abort();
+                    }
+                    catch (Exception)
+                    {
+                        // Under Mono, Abort can throw here too (it creates the channel it aborts).
+                    }
                 }
 
                 // Set even when closing failed, so a later call never tries again.
