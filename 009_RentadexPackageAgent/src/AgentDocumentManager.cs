@@ -167,7 +167,7 @@ namespace Rentadex.PackageAgent
                         // 2024-03-05 # /ST 08:00".
                         var sdValues = properties.Parameter3.Split('#');
                         // Start and end dates are only written when their values split into two
-                        // parts; otherwise the schedule type itself is dropped from the result.
+                        // parts; the schedule type is always written.
                         scheduleParameters = DateParameter(scheduleParameters, properties, schedule, sdValues);
                         var interval = properties.Parameter5;
                         var intervalType = properties.Parameter6;
@@ -201,14 +201,15 @@ namespace Rentadex.PackageAgent
             if (!string.IsNullOrEmpty(interval) && !string.IsNullOrEmpty(durationHours))
             {
                 scheduleParameters = scheduleParameters + " " + interval + " " + intervalType + " " +
-                                     durationHours + " " + durationMinutes + " " + days + " " + months + " " +
-                                     moString;
+                                     durationHours + " " + durationMinutes;
             }
+            scheduleParameters = scheduleParameters + " " + days + " " + months + " " + moString;
             return scheduleParameters;
         }
 
         private static string DateParameter(string scheduleParameters, Property property, string schedule, string[] sdValues)
         {
+            scheduleParameters = schedule;
             if (sdValues.Length >= 2)
             {
                 var parameter3 = sdValues[0];
