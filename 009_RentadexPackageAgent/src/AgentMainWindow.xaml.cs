@@ -457,7 +457,6 @@ namespace Rentadex.PackageAgent
 
         private void packageTask_OnErrorReady(PackageTask sender, string data)
         {
-            StopPackageTimeoutTimer();
             string errorMessage = Properties.Resources.cstrError + data;
             AppendLine(errorMessage);
             EngineEventLog.LogError(errorMessage);
@@ -1385,16 +1384,18 @@ namespace Rentadex.PackageAgent
                         weeklyTrigger.StartHour = (short)weeklyDateTime.Hour;
                         weeklyTrigger.StartMinute = (short)weeklyDateTime.Minute;
                         string trimmedDays = days;
-                        // A 0x or 0X prefix is stripped, but the remaining digits are parsed with
-                        // base-10 Convert.ToInt32 and then cast to the DaysOfTheWeek flags.
+                        int daysBase = 10;
+                        // A 0x or 0X prefix is stripped and the remaining digits are parsed as
+                        // hexadecimal, then cast to the DaysOfTheWeek flags.
                         if (trimmedDays.StartsWith("0x") || trimmedDays.StartsWith("0X"))
                         {
                             trimmedDays = trimmedDays.Substring(2);
+                            daysBase = 16;
                         }
                         trimmedDays = trimmedDays.TrimStart();
                         if (!string.IsNullOrEmpty(trimmedDays))
                         {
-                            weeklyTrigger.WeekDays = (TaskScheduler.DaysOfTheWeek)System.Convert.ToInt32(trimmedDays);
+                            weeklyTrigger.WeekDays = (TaskScheduler.DaysOfTheWeek)System.Convert.ToInt32(trimmedDays, daysBase);
                         }
                         else
                         {
@@ -1418,18 +1419,20 @@ namespace Rentadex.PackageAgent
                         var daysArray = new int[] { 1 };
                         daysArray[0] = System.Convert.ToInt32(modifier);
                         // The month mask defaults to January when /M is empty. A prefixed value
-                        // goes through the same prefix strip and base-10 parse as the weekly day
-                        // mask.
+                        // goes through the same prefix strip and hexadecimal parse as the weekly
+                        // day mask.
                         var mon = TaskScheduler.MonthsOfTheYear.January;
                         string trimmedMonths = scheduleMonths;
+                        int monthsBase = 10;
                         if (trimmedMonths.StartsWith("0x") || trimmedMonths.StartsWith("0X"))
                         {
                             trimmedMonths = trimmedMonths.Substring(2);
+                            monthsBase = 16;
                         }
                         trimmedMonths = trimmedMonths.TrimStart();
                         if (!string.IsNullOrEmpty(trimmedMonths))
                         {
-                            mon = (TaskScheduler.MonthsOfTheYear)System.Convert.ToInt32(trimmedMonths);
+                            mon = (TaskScheduler.MonthsOfTheYear)System.Convert.ToInt32(trimmedMonths, monthsBase);
                         }
                         var monthlyTrigger = new TaskScheduler.MonthlyTrigger((short)monthyDateTime.Hour, (short)monthyDateTime.Minute, daysArray, mon);
                         DateTime monthlyendDateTime = System.Convert.ToDateTime(endMonth + " " + endDay, CultureInfo.InvariantCulture);
@@ -1471,7 +1474,7 @@ namespace Rentadex.PackageAgent
                         onceRepTrigger.EndDate = onceendDateTime;
                         onceRepTrigger.StartHour = (short)onceDateTime.Hour;
                         onceRepTrigger.StartMinute = (short)onceDateTime.Minute;
-                        task.Triggers.Add(new TaskScheduler.RunOnceTrigger(onceDateTime));
+                        task.Triggers.Add(onceTrigger);
                         break;
 
                     // The event-based frequencies ignore all the date, time and repeat flags.
