@@ -251,11 +251,22 @@ namespace Rentadex.PackageAgent
         /// </summary>
         internal void CloseSvc()
         {
-            // Close waits for the channel to shut down gracefully and can throw if the channel is
-            // faulted; the reference is cleared only after Close returns.
+            // Close waits for the channel to shut down gracefully; a faulted channel is aborted
+            // instead.
             if (clientService != null)
             {
-                clientService.Close();
+                try
+                {
+                    clientService.Close();
+                }
+                catch (CommunicationException)
+                {
+                    clientService.Abort();
+                }
+                catch (TimeoutException)
+                {
+                    clientService.Abort();
+                }
                 clientService = null;
             }
         }
@@ -270,11 +281,10 @@ namespace Rentadex.PackageAgent
             bool isSuccessful;
             try
             {
-                // OpenSession returns false without throwing when there is no proxy; that case
-                // still counts as success here, and the ClientService getter below then connects
-                // without a session.
-                OpenSession();
-                isSuccessful = true;
+                // Connect first so a fresh wrapper has a proxy; OpenSession returns false without
+                // throwing when there is no proxy, and that case counts as failure here.
+                Connect();
+                isSuccessful = OpenSession();
             }
             catch (Exception e)
             {
@@ -350,9 +360,11 @@ namespace Rentadex.PackageAgent
                 {
                     PackageEngine.EngineEventLog.LogError("Failed to upload package log");
                 }
+                status = status && packagestatus;
             }
             catch (Exception e)
             {
+                status = false;
                 var m = string.Format(CultureInfo.CurrentCulture, Properties.Resources.cstrErrorOnUpdatingPackageStatus, PackageFile, e.Message);
                 PackageEngine.EngineEventLog.LogError(m);
                 SynchAppendLine(m);
@@ -387,8 +399,8 @@ namespace Rentadex.PackageAgent
             bool isSuccessful;
             try
             {
-                OpenSession();
-                isSuccessful = true;
+                Connect();
+                isSuccessful = OpenSession();
             }
             catch (Exception e)
             {
@@ -502,11 +514,7 @@ namespace Rentadex.PackageAgent
         {
             if (disposing)
             {
-                if (clientService != null)
-                {
-                    clientService.Close();
-                    clientService = null;
-                }
+                CloseSvc();
             }
         }
 
