@@ -179,6 +179,7 @@ namespace Rentadex.PackageEngine
                 // Case-insensitive account comparison. The matching key is opened read-only.
                 if (account.ToUpper() == uname.ToUpper())
                 {
+                    _curUserKey?.Dispose();
                     _curUserKey = users.OpenSubKey(user);
                 }
             }
@@ -193,7 +194,7 @@ namespace Rentadex.PackageEngine
                 _profileInfo = new SafeNativeMethods.PROFILEINFO();
                 // LoadUserProfile requires dwSize to hold the structure size.
                 _profileInfo.dwSize = Marshal.SizeOf(_profileInfo);
-                _profileInfo.lpUserName = WindowsIdentity.GetCurrent().Name;
+                _profileInfo.lpUserName = username;
 
                 EngineEventLog.LogInfo("About to load profile");
 
@@ -294,6 +295,12 @@ namespace Rentadex.PackageEngine
 
                 EngineEventLog.LogInfo(string.Format(CultureInfo.InvariantCulture,
                             "[Impersonation] Successfully undone impersonation."));
+            }
+
+            if (_curUserKey != null)
+            {
+                _curUserKey.Dispose();
+                _curUserKey = null;
             }
 
             if (_profileBehaviour == ProfileBehaviour.Load)
