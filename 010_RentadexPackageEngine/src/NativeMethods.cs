@@ -192,6 +192,7 @@ namespace Rentadex.PackageEngine
         /// cb must be the marshaled size; wShowWindow is used only when dwFlags holds
         /// STARTF_USESHOWWINDOW.
         /// </summary>
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
         internal struct STARTUPINFO
         {
             public int cb;
@@ -201,6 +202,7 @@ namespace Rentadex.PackageEngine
             public int dwX;
             public int dwY;
             public int dwXSize;
+            public int dwYSize;
             public int dwXCountChars;
             public int dwYCountChars;
             public int dwFillAttribute;
@@ -246,12 +248,11 @@ namespace Rentadex.PackageEngine
     }
 
     /// <summary>
-    /// Values are the native LOGON32_LOGON constants for LogonUser's dwLogonType; 0 is not one of
-    /// them, so NetworkClearText does not map to a native type.
+    /// Values are the native LOGON32_LOGON constants for LogonUser's dwLogonType.
     /// </summary>
     public enum LoginType
     {
-        NetworkClearText = 0, // This logon type preserves the name and password in the authentication package, which allows the server to make connections to other network servers while impersonating the client.
+        NetworkClearText = 8, // This logon type preserves the name and password in the authentication package, which allows the server to make connections to other network servers while impersonating the client.
 
         Interactive = 2, // A user logging on with this logon type must have the logon right; members of the Administrators, Backup Operators, Power Users, and Users groups have this right.
 
