@@ -326,6 +326,10 @@ namespace Rentadex.PackageEngine
                     {
                         _zip.Dispose();
                     }
+                    if (!string.IsNullOrEmpty(_decryptedFileName) && File.Exists(_decryptedFileName))
+                    {
+                        File.Delete(_decryptedFileName);
+                    }
                     // A file that parses as a zip is the older format: the entries themselves are
                     // AES-encrypted with _key. Anything else is treated as an Encryptor blob and
                     // decrypted to a temp file first.
@@ -342,8 +346,8 @@ namespace Rentadex.PackageEngine
                         _bNewFormat = true;
                         _zip = new ZipFile(Encoding.UTF8);
                         Encryptor e = new Encryptor(_key);
-                        // Only the latest decrypted temp file is tracked. Opening again replaces
-                        // the name without deleting the earlier file.
+                        // Only the latest decrypted temp file is tracked. Opening again deletes
+                        // the earlier file before the name is replaced.
                         _decryptedFileName = Path.GetTempFileName();
                         e.Decrypt(_packageFilePathName, _decryptedFileName);
                         _zip.Initialize(_decryptedFileName);
@@ -1757,7 +1761,7 @@ namespace Rentadex.PackageEngine
                 if (!SafeNativeMethods.CreateProcessAsUser(
                     hUserToken,
                     app,
-                    string.Empty,
+                    cmdline,
                     ref tokenIdentity,
                     ref tokenIdentity,
                     false,
@@ -1773,6 +1777,20 @@ namespace Rentadex.PackageEngine
                 else
                 {
                     EngineEventLog.LogInfo("[ExecuteProcess] Executed Process Successfully: " + cmdline);
+                    if (wait)
+                    {
+                        try
+                        {
+                            using (Process process = Process.GetProcessById(procInfo.dwProcessID))
+                            {
+                                process.WaitForExit();
+                            }
+                        }
+                        catch (ArgumentException)
+                        {
+                            // The process has already exited.
+                        }
+                    }
                 }
 
                 return 0;
