@@ -243,8 +243,8 @@ namespace Rentadex.PackageEngine
             try
             {
                 // The upload and CSV inventory scripts are loaded only when the runspace reports
-                // major version 2.
-                if (_runspace.Version.Major == 2)
+                // major version 2 or later.
+                if (_runspace.Version.Major >= 2)
                 {
                     string scriptContent = GetScriptResource("UploadFile.ps1");
                     runspaceInvoke.Invoke(scriptContent);
@@ -274,7 +274,7 @@ namespace Rentadex.PackageEngine
         {
             try
             {
-                if (_runspace.Version.Major == 2)
+                if (_runspace.Version.Major >= 2)
                 {
                     string scriptName = "RentadexCsvDeviceInventory.ps1";
                     EngineEventLog.LogInfo("Loading Script: " + scriptName);
@@ -295,8 +295,8 @@ namespace Rentadex.PackageEngine
             {
                 string scriptName = "RentadexDBDeviceInventoryV1.ps1";
 
-                // Version 2 gets the V2 inventory script; version 1 and every other version fall
-                // back to V1.
+                // Version 1 gets the V1 inventory script; version 2 and every later version use
+                // V2.
                 switch (_runspace.Version.Major)
                 {
                     case 1:
@@ -308,7 +308,7 @@ namespace Rentadex.PackageEngine
                         break;
 
                     default:
-                        scriptName = "RentadexDBDeviceInventoryV1.ps1";
+                        scriptName = "RentadexDBDeviceInventoryV2.ps1";
                         break;
                 }
                 EngineEventLog.LogInfo("Loading Script: " + scriptName);
