@@ -333,10 +333,9 @@ namespace ObtaTo.Classes
                     {
                         try
                         {
-                            // Matches on the object's text form containing the property name, then
-                            // reads that property. Objects whose property is null throw, and the
-                            // empty catch silently skips them.
-                            if (mo != null && mo.ToString().Contains(name))
+                            // Takes the first object whose property is non-null. A missing
+                            // property throws, and the empty catch silently skips it.
+                            if (mo != null && mo[name] != null)
                             {
                                 returnValue = mo[name].ToString();
                                 break;
@@ -822,7 +821,7 @@ namespace ObtaTo.Classes
                     {
                         nAPos = nAPos + 1;
                         nDotPosition = temp_subject.IndexOf(",", nAPos);
-                        // The subject fields are cut up to the next comma without an end-of-string
+                        // Apart from Country, the subject fields are cut up to the next comma without an end-of-string
                         // fallback. A field placed last in the subject makes IndexOf return -1,
                         // and Substring then throws.
                         IPN = temp_subject.Substring(nAPos, nDotPosition - nAPos);
@@ -861,6 +860,10 @@ namespace ObtaTo.Classes
                     {
                         nAPos = nAPos + 2;
                         nDotPosition = temp_subject.IndexOf(",", nAPos);
+                        if (nDotPosition == -1)
+                        {
+                            nDotPosition = temp_subject.Length;
+                        }
                         Country = temp_subject.Substring(nAPos, nDotPosition - nAPos);
                     }
 
@@ -992,7 +995,7 @@ namespace ObtaTo.Classes
         /// </summary>
         private int TestIfKnownVidPid(string VidPid)
         {
-            foreach (var strAdapter in NewNetworkAdapter)
+            foreach (var strAdapter in NewNetworkAdapter ?? new StructAdapter[0])
             {
                 if (VidPid.Contains(strAdapter.StrAdapterVidPid))
                 {
@@ -1056,7 +1059,7 @@ namespace ObtaTo.Classes
                         // The adapter stays unknown unless its PnpInstanceID equals one of the
                         // adapters from ListAdapter, so ListAdapter must run first.
                         NetType = cUnknownNetwork;
-                        for (i = 0, loopTo = (int)DetectedNetworkAdapter.Length - 1; i <= loopTo; i++)
+                        for (i = 0, loopTo = (DetectedNetworkAdapter == null ? 0 : (int)DetectedNetworkAdapter.Length) - 1; i <= loopTo; i++)
                         {
                             if (Operators.ConditionalCompareObjectEqual(DetectedNetworkAdapter[i].PNPDeviceID, r, false))
                             {
@@ -1095,18 +1098,18 @@ namespace ObtaTo.Classes
         }
 
         /// <summary>
-        /// Classifies each configuration by its PNP ID through the known-adapter table and records
-        /// its description and MAC. Configurations with an empty MAC are skipped.
+        /// Classifies each adapter by its PNP ID through the known-adapter table and records
+        /// its description and MAC. Adapters with an empty MAC are skipped.
         /// </summary>
         public void MACAddress()
         {
-            object colAdapters = ((dynamic)Interaction.GetObject("WinMgmts:")).InstancesOf("Win32_NetworkAdapterConfiguration");
+            object colAdapters = ((dynamic)Interaction.GetObject("WinMgmts:")).InstancesOf("Win32_NetworkAdapter");
             int i;
             foreach (dynamic Adapter in (IEnumerable)colAdapters)
             {
-                i = TestIfKnownVidPid((string)Adapter.PNPDeviceID.ToString());
-                Adapter.NetConnectionID.ToString();
-                if (Adapter.MACaddress.ToString() != "")
+                i = TestIfKnownVidPid(Convert.ToString((object)Adapter.PNPDeviceID));
+                Convert.ToString((object)Adapter.NetConnectionID);
+                if (Convert.ToString((object)Adapter.MACaddress) != "")
                 {
                     switch (i)
                     {
@@ -1236,7 +1239,8 @@ namespace ObtaTo.Classes
                 {
                     StructIPConfig.strIpAdresse = RegistryHelper.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\" + StructIPConfig.StrIdReseau + @"\Parameters\Tcpip\DhcpIPAddress").ToString();
                     StructIPConfig.strMask = RegistryHelper.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\" + StructIPConfig.StrIdReseau + @"\Parameters\Tcpip\DhcpSubnetMask").ToString();
-                    StructIPConfig.strGateway = RegistryHelper.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\" + StructIPConfig.StrIdReseau + @"\Parameters\Tcpip\DhcpDefaultGateway").ToString();
+                    t = RegistryHelper.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\" + StructIPConfig.StrIdReseau + @"\Parameters\Tcpip\DhcpDefaultGateway");
+                    StructIPConfig.strGateway = t is Array ? (((Array)t).Length > 0 ? Conversions.ToString(((Array)t).GetValue(0)) : "") : t.ToString();
                 }
             }
             else
@@ -1245,33 +1249,33 @@ namespace ObtaTo.Classes
 
                 // Static values are stored as multi-string entries that come back as an array.
                 // Only the first address, mask and gateway are kept.
-                if (t.GetType().ToString() == "System.Object[]")
+                if (t != null && t.GetType().ToString() == "System.Object[]")
                 {
                     StructIPConfig.strIpAdresse = Conversions.ToString(NewLateBinding.LateIndexGet(t, new object[] { 0 }, null));
                 }
-                else
+                else if (t != null)
                 {
                     StructIPConfig.strIpAdresse = Conversions.ToString(t);
                 }
 
                 t = RegistryHelper.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\" + StructIPConfig.StrIdReseau + @"\Parameters\Tcpip\SubnetMask");
 
-                if (t.GetType().ToString() == "System.Object[]")
+                if (t != null && t.GetType().ToString() == "System.Object[]")
                 {
                     StructIPConfig.strMask = Conversions.ToString(NewLateBinding.LateIndexGet(t, new object[] { 0 }, null));
                 }
-                else
+                else if (t != null)
                 {
                     StructIPConfig.strMask = Conversions.ToString(t);
                 }
 
                 t = RegistryHelper.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\" + StructIPConfig.StrIdReseau + @"\Parameters\Tcpip\DefaultGateway");
 
-                if (t.GetType().ToString() == "System.Object[]")
+                if (t != null && t.GetType().ToString() == "System.Object[]")
                 {
                     StructIPConfig.strGateway = Conversions.ToString(NewLateBinding.LateIndexGet(t, new object[] { 0 }, null));
                 }
-                else
+                else if (t != null)
                 {
                     StructIPConfig.strGateway = Conversions.ToString(t);
                 }
