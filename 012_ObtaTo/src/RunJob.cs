@@ -200,18 +200,19 @@ namespace ObtaTo
                     {
                         // The folder is moved before the service is called, so the reverse move in
                         // the catch below has something to undo.
-                        Directory.Move(Path.Combine(AppSettings.ArchieveLocation, job.Jobid), Path.Combine(AppSettings.PublicDownloadLocation, job.Jobid));
+                        var archiveLocation = !string.IsNullOrEmpty(AppSettings.ArchieveLocation) ? AppSettings.ArchieveLocation : @"C:\SPXDSClient\ArchiveFiles";
+                        Directory.Move(Path.Combine(archiveLocation, job.Jobid), Path.Combine(AppSettings.PublicDownloadLocation, job.Jobid));
 
                         try
                         {
-                            CsClient.UpdateJobStatusComplete(AppSettings.ArchieveLocation + "\\" + job.Filename, job.Jobid, true);
+                            CsClient.UpdateJobStatusComplete(AppSettings.PublicDownloadLocation + "\\" + job.Jobid + "\\" + job.Filename, job.Jobid, true);
                         }
                         catch (Exception exception)
                         {
                             EventLogger.WriteEvent_Error("Error while updating status", exception);
                             // Moves the folder back to the archive when the service cannot be
                             // told, so the package stays listed for another try.
-                            Directory.Move(Path.Combine(AppSettings.PublicDownloadLocation, job.Jobid), Path.Combine(AppSettings.ArchieveLocation, job.Jobid));
+                            Directory.Move(Path.Combine(AppSettings.PublicDownloadLocation, job.Jobid), Path.Combine(archiveLocation, job.Jobid));
                         }
 
                         // Rebinding drops a package that moved out of the archive and shows it
