@@ -77,10 +77,17 @@ namespace RENTADEX.Windows.Forms
 
 			Process controlProcess = null;
 
+			List<KeyValuePair<int,RunningProcess>> snapshot;
+
+			lock("RunningProcesses")
+			{
+				snapshot = new List<KeyValuePair<int,RunningProcess>>(RunningProcesses);
+			}
+
 			try
 			{
 				// USE THE KEYS TO CHECK WHICH ONES SHOULD BE DELETED
-				foreach(KeyValuePair<int,RunningProcess> pair in RunningProcesses)
+				foreach(KeyValuePair<int,RunningProcess> pair in snapshot)
 				{
 					try
 					{
@@ -105,7 +112,7 @@ namespace RENTADEX.Windows.Forms
 							}
 						}
 						else if ((pair.Value.Process.HasExited) ||
-							(pair.Value.ApplicationStartInfo.CloseProcessIfLostMainWindowHandle && (controlProcess.MainWindowHandle.ToInt32() == 0)))
+							(pair.Value.ApplicationStartInfo.CloseProcessIfLostMainWindowHandle && (pair.Value.Process.MainWindowHandle.ToInt32() == 0)))
 						{
 							try
 							{
@@ -264,15 +271,21 @@ namespace RENTADEX.Windows.Forms
 			try
 			{
 				// Uses the cached ProcessID because the Process object was just disposed.
-				RunningProcesses.Remove(runningProcess.ProcessID);
+				lock("RunningProcesses")
+				{
+					RunningProcesses.Remove(runningProcess.ProcessID);
+				}
 			}
 			catch {}
 
-			if ((RunningProcesses.Count == 0) && (beginningCount > 0))
+			lock("RunningProcesses")
 			{
-				// Setting the field to null lets the RunningProcesses getter build a fresh
-				// dictionary on next use.
-				zz_RunningProcesses = null;
+				if ((RunningProcesses.Count == 0) && (beginningCount > 0))
+				{
+					// Setting the field to null lets the RunningProcesses getter build a fresh
+					// dictionary on next use.
+					zz_RunningProcesses = null;
+				}
 			}
 		}
 
@@ -500,6 +513,11 @@ namespace RENTADEX.Windows.Forms
 					messageForm.ShowDialog();
 
 					newInstanceRequest = false;
+
+					if (appStartInfo.HideGuiControls)
+					{
+						((FormGUIControl)FormConfigurable.MainControllingForm).EnableAndShow();
+					}
 				}
 			}
 
@@ -523,14 +541,19 @@ namespace RENTADEX.Windows.Forms
 
 				try
 				{
-					// The using disposes the Process handle right after start, so later code
-					// relies on the cached ProcessID.
-					using (Process newProcess = Process.Start(newProcessStartInfo))
+					// The Process is kept in RunningProcesses and disposed when the application
+					// is closed.
+					Process newProcess = Process.Start(newProcessStartInfo);
 					{
-						RunningProcesses.Add(newProcess.Id, new RunningProcess(appStartInfo, newProcess));
+						lock("RunningProcesses")
+						{
+							RunningProcesses.Add(newProcess.Id, new RunningProcess(appStartInfo, newProcess));
+						}
 
 						if (!string.IsNullOrEmpty(appStartInfo.RedirectOuput))
 						{
+							newProcess.BeginErrorReadLine();
+
 							using (StreamReader reader = newProcess.StandardOutput)
 							{
 								// ReadToEnd blocks the calling thread until the child closes its
@@ -580,6 +603,11 @@ namespace RENTADEX.Windows.Forms
 					catch {}
 
 					EventLogger.WriteEvent_Error(filename, ex);
+
+					if (appStartInfo.HideGuiControls)
+					{
+						((FormGUIControl)FormConfigurable.MainControllingForm).EnableAndShow();
+					}
 				}
 			}
 		}
