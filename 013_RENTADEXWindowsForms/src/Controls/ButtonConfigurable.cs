@@ -423,7 +423,8 @@ namespace RENTADEX.Windows.Forms.Controls {
 				case ActionType.RunApplictionUsingShell:
 					// The flag is written onto the stored start info and stays set for later
 					// clicks.
-					ActionApplicationStartInfo.RunApplictionUsingShell = true;
+					if (ActionApplicationStartInfo != null)
+						ActionApplicationStartInfo.RunApplictionUsingShell = true;
 					LaunchApplication();
 					break;
 			}		
