@@ -21,10 +21,10 @@ namespace DeviceManagement.Tests
             var second = Path.Combine(Root, "Second.xml");
             File.WriteAllText(second, "<Form><Text>Second</Text><Labels><Label><Name>labelSecond</Name><Text>ID_Untranslated</Text></Label></Labels></Form>");
             var menu = Path.Combine(Root, "Menu.xml");
-            File.WriteAllText(menu, "<Form><Text>Menu</Text><Width>300</Width><Height>200</Height>" +
+            File.WriteAllText(menu, "<Form><!-- the menu --><Text>Menu</Text><Width>300</Width><Height>200</Height>" +
                 "<Labels><Label><Text>ID_Name:</Text><Location>10, 20</Location><Size>120, 25</Size><ForeColor>Red</ForeColor>" +
                 "<Font><SystemFontName>DejaVu Sans</SystemFontName><Size>14</Size></Font></Label></Labels>" +
-                "<Buttons><Separator /><Button><Text>ID_Open</Text><Location>10, 60</Location><Size>100, 30</Size><BackColor>Navy</BackColor>" +
+                "<Buttons><!-- its buttons --><Separator /><Button><Text>ID_Open</Text><Location>10, 60</Location><Size>100, 30</Size><BackColor>Navy</BackColor>" +
                 "<ActionType>OpenForm</ActionType><Form><FormType>Configurable</FormType><XmlConfigurationFileName>" + second +
                 "</XmlConfigurationFileName></Form></Button></Buttons></Form>");
             ApplicationController.ConfigureCultureAndResourceManager("de-DE", translations);

@@ -556,7 +556,8 @@ namespace RENTADEX.Windows.Forms
         /// </summary>
         public virtual void ProcessFormConfiguration()
         {
-            foreach (XmlElement xmlElementFormSetting in this.formXmlElement.ChildNodes)
+            // Only child elements are visited; comments and other node types are skipped.
+            foreach (XmlElement xmlElementFormSetting in this.formXmlElement.SelectNodes("*"))
             {
                 // Element names are matched case-insensitively here. Names passed on to
                 // SetPropertyFromString must match the property's exact case, because GetProperty
@@ -610,7 +611,7 @@ namespace RENTADEX.Windows.Forms
             this.ButtonsAddedFromConfig = new List<ButtonConfigurable>();
             int counter = 0;
 
-            foreach (XmlElement xmlElementAnyButton in buttonsXmlElement.ChildNodes)
+            foreach (XmlElement xmlElementAnyButton in buttonsXmlElement.SelectNodes("*"))
             {
                 // The counter counts every child element, not only buttons. An unnamed button that
                 // is the third child therefore becomes "Button3".
@@ -628,7 +629,7 @@ namespace RENTADEX.Windows.Forms
                     // CloseCurrentFormBeforeExecuteAction element here overrides the form-wide
                     // value copied above, and a later element overrides an earlier one for the
                     // same property.
-                    foreach (XmlElement xmlElementSetting in xmlElementAnyButton.ChildNodes)
+                    foreach (XmlElement xmlElementSetting in xmlElementAnyButton.SelectNodes("*"))
                     {
                         switch (xmlElementSetting.Name.ToLower())
                         {
@@ -695,7 +696,7 @@ namespace RENTADEX.Windows.Forms
 
             int counter = 0;
 
-            foreach (XmlElement xmlElementAnyLabel in labelsXmlElement.ChildNodes)
+            foreach (XmlElement xmlElementAnyLabel in labelsXmlElement.SelectNodes("*"))
             {
                 counter++;
 
@@ -705,7 +706,7 @@ namespace RENTADEX.Windows.Forms
                 {
                     Controls.Label label = new Controls.Label();
 
-                    foreach (XmlElement xmlElementValue in xmlElementAnyLabel.ChildNodes)
+                    foreach (XmlElement xmlElementValue in xmlElementAnyLabel.SelectNodes("*"))
                     {
                         switch (xmlElementValue.Name.ToLower())
                         {
@@ -751,7 +752,7 @@ namespace RENTADEX.Windows.Forms
             float size = -10000;
             System.String elementName;
 
-            foreach (XmlElement xmlElementValue in xmlElementFont.ChildNodes)
+            foreach (XmlElement xmlElementValue in xmlElementFont.SelectNodes("*"))
             {
                 elementName = xmlElementValue.Name.ToLower();
 
@@ -780,7 +781,7 @@ namespace RENTADEX.Windows.Forms
 
             // In this second pass, each remaining child element is applied as a property of the
             // new font by name. The name, size and fontstyle elements are skipped.
-            foreach (XmlElement xmlElementValue in xmlElementFont.ChildNodes)
+            foreach (XmlElement xmlElementValue in xmlElementFont.SelectNodes("*"))
             {
                 elementName = xmlElementValue.Name.ToLower();
 
@@ -809,7 +810,7 @@ namespace RENTADEX.Windows.Forms
         {
             ApplicationStartInfo applicationStartInfo = new ApplicationStartInfo();
 
-            foreach (XmlElement innerElement in xmlElementApp.ChildNodes)
+            foreach (XmlElement innerElement in xmlElementApp.SelectNodes("*"))
             {
                 switch (innerElement.Name.ToLower())
                 {
@@ -839,7 +840,7 @@ namespace RENTADEX.Windows.Forms
             FormStartInfo formStartInfo = new FormStartInfo();
 
             // Every child element is set as the property of the same name.
-            foreach (XmlElement formStartInfoProperty in xmlElementFormStartInfo.ChildNodes)
+            foreach (XmlElement formStartInfoProperty in xmlElementFormStartInfo.SelectNodes("*"))
             {
                 switch (formStartInfoProperty.Name.ToLower())
                 {
@@ -861,7 +862,7 @@ namespace RENTADEX.Windows.Forms
         {
             // Settings go to the form's shared ToolTip, which the configured buttons also use, so
             // they affect every tooltip on the form.
-            foreach (XmlElement any in xmlElementToolTip.ChildNodes)
+            foreach (XmlElement any in xmlElementToolTip.SelectNodes("*"))
             {
                 switch (any.Name.ToLower())
                 {
@@ -883,7 +884,7 @@ namespace RENTADEX.Windows.Forms
 
             // The first pass finds the control type; if the element appears more than once, the
             // last one wins. Without a type the whole element is ignored.
-            foreach (XmlElement any in xmlElementUserControl.ChildNodes)
+            foreach (XmlElement any in xmlElementUserControl.SelectNodes("*"))
             {
                 // user control may not be set...
                 if (any.Name.ToLower() == "builtinusercontrolname")
@@ -899,7 +900,7 @@ namespace RENTADEX.Windows.Forms
 
             // The second pass applies the remaining settings to the created control before it is
             // added to the form.
-            foreach (XmlElement any in xmlElementUserControl.ChildNodes)
+            foreach (XmlElement any in xmlElementUserControl.SelectNodes("*"))
             {
                 switch (any.Name.ToLower())
                 {
