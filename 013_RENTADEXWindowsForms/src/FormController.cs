@@ -97,9 +97,9 @@ namespace RENTADEX.Windows.Forms
 
                 try
                 {
-                    // An entry whose form is still alive is focused, and no second instance is
-                    // created.
-                    if (form.IsDisposed == false || form.Disposing)
+                    // An entry whose form is still alive, and is not a closed dialog, is focused,
+                    // and no second instance is created.
+                    if ((form.IsDisposed == false || form.Disposing) && (form.Visible || formStartInfo.ShowAsDialog == false))
                     {
                         form.Focus();
                         return;
