@@ -449,9 +449,9 @@ namespace RENTADEX.Windows.Forms
 		/// <summary>Applies the form level settings from the configuration file.</summary>
 		public virtual void ProcessFormConfiguration()
 		{		
-			// Every child node must be an element, because the foreach casts each one to
-			// XmlElement. Names are matched here ignoring case.
-			foreach (XmlElement childElement in formXmlElement.ChildNodes)
+			// Only child elements are visited; comments and other node types are skipped.
+			// Names are matched here ignoring case.
+			foreach (XmlElement childElement in formXmlElement.SelectNodes("*"))
 			{
 				switch (childElement.Name.ToLower())
 				{
@@ -509,7 +509,7 @@ namespace RENTADEX.Windows.Forms
 			// Every child element is counted, not only buttons. For example, a button that is the
 			// third child becomes "Button3" even if it is only the second button.
 			int buttonNumber = 0;
-			foreach (XmlElement childElement in buttonsXmlElement.ChildNodes)
+			foreach (XmlElement childElement in buttonsXmlElement.SelectNodes("*"))
 			{	
 				buttonNumber++;
 			
@@ -518,7 +518,7 @@ namespace RENTADEX.Windows.Forms
 					ButtonConfigurable newButton = new ButtonConfigurable();
 					newButton.CloseCurrentFormBeforeExecuteAction = CloseFormBeforeExecuteAction;
 
-					foreach (XmlElement buttonElement in childElement.ChildNodes)
+					foreach (XmlElement buttonElement in childElement.SelectNodes("*"))
 					{
 						switch (buttonElement.Name.ToLower()) 
 						{
@@ -590,7 +590,7 @@ namespace RENTADEX.Windows.Forms
 
 			// As with buttons, every child element advances the number used for default names.
 			int labelNumber = 0;
-			foreach (XmlElement childElement in labelsXmlElement.ChildNodes)
+			foreach (XmlElement childElement in labelsXmlElement.SelectNodes("*"))
 			{	
 				labelNumber++;
 				
@@ -600,7 +600,7 @@ namespace RENTADEX.Windows.Forms
 				{
 					RENTADEX.Windows.Forms.Controls.Label newLabel = new RENTADEX.Windows.Forms.Controls.Label();
 						
-					foreach (XmlElement labelElement in childElement.ChildNodes)
+					foreach (XmlElement labelElement in childElement.SelectNodes("*"))
 					{
 						if (labelElement.Name.ToLower() == "font")
 						{
@@ -644,7 +644,7 @@ namespace RENTADEX.Windows.Forms
 			// rejects a size that is not positive and the fallback below is used.
 			float sizeInPoints = -10000;
 
-			foreach (XmlElement fontElement in xmlElementFont.ChildNodes)
+			foreach (XmlElement fontElement in xmlElementFont.SelectNodes("*"))
 			{
 				string elementName = fontElement.Name.ToLower();
 				switch (elementName)
@@ -677,7 +677,7 @@ namespace RENTADEX.Windows.Forms
 
 			// A second pass passes every other element to reflection, skipping the names already
 			// handled above.
-			foreach (XmlElement fontElement in xmlElementFont.ChildNodes)
+			foreach (XmlElement fontElement in xmlElementFont.SelectNodes("*"))
 			{
 				string elementName = fontElement.Name.ToLower();
 				switch (elementName)
@@ -705,7 +705,7 @@ namespace RENTADEX.Windows.Forms
 		{
 			ApplicationStartInfo newApplicationStartInfo = new ApplicationStartInfo();
 					
-			foreach (XmlElement appElement in xmlElementApp.ChildNodes)
+			foreach (XmlElement appElement in xmlElementApp.SelectNodes("*"))
 			{
 				if (appElement.Name.ToLower() == "processtocontrol")
 				{
@@ -731,7 +731,7 @@ namespace RENTADEX.Windows.Forms
 		{
 			FormStartInfo newFormStartInfo = new FormStartInfo();
 		
-			foreach (XmlElement formElement in xmlElementFormStartInfo.ChildNodes)
+			foreach (XmlElement formElement in xmlElementFormStartInfo.SelectNodes("*"))
 			{
 				// Every child element name is treated as a property of FormStartInfo.
 				SetPropertyFromString(newFormStartInfo, formElement.Name, formElement.InnerText);
@@ -744,7 +744,7 @@ namespace RENTADEX.Windows.Forms
 		/// <param name="xmlElementToolTip">The XML fragment (extracted from a configuration file representing the desired tool tip) to process.</param>
 		public virtual void ProcessAndReturnToolTipFromConfiguration(XmlElement xmlElementToolTip)
 		{
-			foreach (XmlElement toolTipElement in xmlElementToolTip.ChildNodes)
+			foreach (XmlElement toolTipElement in xmlElementToolTip.SelectNodes("*"))
 			{
 				// These properties are set on the current ToolTip instance, which is also the one
 				// button tooltips are added to.
@@ -762,7 +762,7 @@ namespace RENTADEX.Windows.Forms
 
 			// If the name element appears more than once, the last one wins. Properties are
 			// applied in a second pass, so element order does not matter.
-			foreach (XmlElement userControlElement in xmlElementUserControl.ChildNodes)
+			foreach (XmlElement userControlElement in xmlElementUserControl.SelectNodes("*"))
 			{
 				if (userControlElement.Name.ToLower() == "builtinusercontrolname")
 				{
@@ -776,7 +776,7 @@ namespace RENTADEX.Windows.Forms
 				return;
 			}
 
-			foreach (XmlElement childElement in xmlElementUserControl.ChildNodes)
+			foreach (XmlElement childElement in xmlElementUserControl.SelectNodes("*"))
 			{
 				if (childElement.Name.ToLower() != "builtinusercontrolname")
 				{
