@@ -479,10 +479,10 @@ namespace LANTARIAControls.ViewModels
             this._proxySettings = GetProxy != null ? GetProxy() : LANTARIAProxyManagement.GetCurrentSettings();
 
             //Get our orignal settings
-            _originalProxySettings = (ProxySettings)_proxySettings.Clone();
+            _originalProxySettings = _proxySettings == null ? null : (ProxySettings)_proxySettings.Clone();
 
-            // Reached after Clone has already been called on _proxySettings, so a null value fails
-            // before this point. When it does return early, the culture texts stay unset.
+            // Clone is skipped when _proxySettings is null, so a null value returns early here.
+            // When it does return early, the culture texts stay unset.
             if (_proxySettings == null)
             {
                 return;
@@ -522,9 +522,9 @@ namespace LANTARIAControls.ViewModels
 
         private void SetRestore()
         {
-            // Points at the original clone itself, not a copy, so a later SaveSettings writes into
-            // the original snapshot too.
-            this._proxySettings = _originalProxySettings;
+            // Takes a copy of the original clone, so a later SaveSettings leaves the original
+            // snapshot untouched.
+            this._proxySettings = (ProxySettings)_originalProxySettings.Clone();
             
             PopulateValues();
         }
@@ -683,9 +683,9 @@ namespace LANTARIAControls.ViewModels
 
                 if (readinessCheckClientErrorCode == ReadinessCheckClientErrorCode.Success)
                 {
-                    ConnectedSucessfully = true;
-
                     ConnectionError = false;
+
+                    ConnectedSucessfully = true;
 
                     // The flag passed to ClearProxyData differs between the success path (false)
                     // and the failure path (true).
