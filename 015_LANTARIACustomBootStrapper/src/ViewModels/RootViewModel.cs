@@ -419,9 +419,10 @@ namespace LANTARIACustomBootStrapper.ViewModels
                     Bootstrapper.Engine.Log(LogLevel.Standard, $@"Installation: Uninstall or Repair: Installation Mode: {InstallationMode}");
                     CloseApplication();
                     Bootstrapper.Engine.Log(LogLevel.Standard, $@"Uninstall or Repair: forcely close LANTARIAInstallerHost.exe application");
+                    bool failed = InstallationResult == InstallationResult.Error || e.Status < 0;
                     WixBootstrapper.BootstrapperDispatcher.BeginInvoke((Action)(() =>
                     {
-                        SetCurrentPage(Pages.FinishPage, PageAction.Finish);
+                        SetCurrentPage(failed ? Pages.FinishErrorPage : Pages.FinishPage, PageAction.Finish);
                     }));
                 }
                 else
