@@ -79,9 +79,9 @@ namespace DeviceManagement.Tests
                 Assert.Null(client.GetValue(@"hklm\Software\DeviceManagementTests\Installer\Culture"));
                 Assert.False(client.DeleteRegistry(@"Software\DeviceManagementTests\Installer"));
 
-                // The host opens only the hklm and hklu hives; the long names give no value.
+                // The long hive names open the same hive as hklm.
                 client.SetValue(@"hklm\Software\DeviceManagementTests\Installer\Culture", "de-DE", RegistryValueKind.String);
-                Assert.Null(client.GetValue(@"localmachine\Software\DeviceManagementTests\Installer\Culture"));
+                Assert.Equal("de-DE", client.GetValue(@"localmachine\Software\DeviceManagementTests\Installer\Culture"));
                 client.DeleteRegistry(@"Software\DeviceManagementTests\Installer");
             }
         }

@@ -74,20 +74,20 @@ namespace LANTARIAInstallerHost
                 {
                     case "localmachine":
                         EventLog.WriteEntry(Program.eventLogSource, "localmachine", EventLogEntryType.Information);
-                        break;
+                        goto case "hklm";
                     case "hkey_local_machine":
                         EventLog.WriteEntry(Program.eventLogSource, "hkey_local_machine", EventLogEntryType.Information);
-                        break;
+                        goto case "hklm";
                     case "hklm":
                         EventLog.WriteEntry(Program.eventLogSource, "hklm", EventLogEntryType.Information);
                         regkey = Registry.LocalMachine.OpenSubKey(path);
                         break;
                     case "currentuser":
                         EventLog.WriteEntry(Program.eventLogSource, "currentuser", EventLogEntryType.Information);
-                        break;
+                        goto case "hklu";
                     case "hkey_currentuser":
                         EventLog.WriteEntry(Program.eventLogSource, "hkey_currentuser", EventLogEntryType.Information);
-                        break;
+                        goto case "hklu";
                     case "hklu":
                         regkey = Registry.CurrentUser.OpenSubKey(path);
                         break;
@@ -121,10 +121,10 @@ namespace LANTARIAInstallerHost
                 {
                     case "localmachine":
                         EventLog.WriteEntry(Program.eventLogSource, "localmachine", EventLogEntryType.Information);
-                        break;
+                        goto case "hklm";
                     case "hkey_local_machine":
                         EventLog.WriteEntry(Program.eventLogSource, "hkey_local_machine", EventLogEntryType.Information);
-                        break;
+                        goto case "hklm";
                     case "hklm":
                         {
                             EventLog.WriteEntry(Program.eventLogSource, "hklm", EventLogEntryType.Information);
@@ -139,10 +139,10 @@ namespace LANTARIAInstallerHost
 
                     case "currentuser":
                         EventLog.WriteEntry(Program.eventLogSource, "currentuser", EventLogEntryType.Information);
-                        break;
+                        goto case "hklu";
                     case "hkey_currentuser":
                         EventLog.WriteEntry(Program.eventLogSource, "hkey_currentuser", EventLogEntryType.Information);
-                        break;
+                        goto case "hklu";
                     case "hklu":
                         {
                             EventLog.WriteEntry(Program.eventLogSource, "hklu", EventLogEntryType.Information);
