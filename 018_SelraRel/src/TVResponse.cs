@@ -120,7 +120,7 @@ namespace SelraRel
                     ((int)TeamViewerStatus.APISuccessful).ToString(System.Globalization.CultureInfo.InvariantCulture), RegistryValueKind.String);
                     isUpdated = true;
                     // Skipped when every attempt fails; deviceInfo then stays null and the later
-                    // steps throw.
+                    // update steps are skipped.
                     AddInventory();
                 }
                 catch (WebException ex) { WebClientException(ex, System.Reflection.MethodBase.GetCurrentMethod().Name, remoteControlID, retry); }
@@ -136,7 +136,7 @@ namespace SelraRel
             bool isUpdated = false;
             // Needs a device_id, either from the list or from UpdateGroup; skipped when the alias
             // already matches.
-            if (deviceInfo.device_id != null && deviceInfo.alias != alias)
+            if (deviceInfo != null && deviceInfo.device_id != null && deviceInfo.alias != alias)
                 for (var retry = 1; retry <= retryAttempt && !isUpdated; retry++)
                 {
                     try
@@ -164,7 +164,7 @@ namespace SelraRel
         {
             bool isUpdated = false, isfallback = false;
             // Runs only when the device is not already in the configured group.
-            if (deviceInfo.groupid != groupid)
+            if (deviceInfo != null && deviceInfo.groupid != groupid)
                 for (var retry = 1; retry <= retryAttempt && !isUpdated; retry++)
                 {
                     try
