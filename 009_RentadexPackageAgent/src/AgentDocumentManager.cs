@@ -146,11 +146,11 @@ namespace Rentadex.PackageAgent
             get
             {
                 var scheduleParameters = "";
-                foreach (Property properties in PropertyList.Properties)
+                foreach (Property property in PropertyList.Properties)
                 {
-                    if (properties.Name == "ExecutionType" && properties.Value == "Schedule")
+                    if (property.Name == "ExecutionType" && property.Value == "Schedule")
                     {
-                        var schedule = properties.Parameter1;
+                        var schedule = property.Parameter1;
                         schedule = schedule.Trim();
                         schedule = Schedule(schedule);
                         // Start, logon and idle triggers take no dates or repeats, so they return
@@ -162,20 +162,20 @@ namespace Rentadex.PackageAgent
                             scheduleParameters = schedule;
                             break;
                         }
-                        var moString = properties.Parameter2;
+                        var moString = property.Parameter2;
                         // Parameter3 holds the start date and time joined by '#', e.g. "/SD
                         // 2024-03-05 # /ST 08:00".
-                        var sdValues = properties.Parameter3.Split('#');
+                        var sdValues = property.Parameter3.Split('#');
                         // Start and end dates are only written when their values split into two
                         // parts; the schedule type is always written.
-                        scheduleParameters = DateParameter(scheduleParameters, properties, schedule, sdValues);
-                        var interval = properties.Parameter5;
-                        var intervalType = properties.Parameter6;
-                        var durationHours = properties.Parameter7;
-                        var durationMinutes = properties.Parameter8;
-                        var days = properties.Parameter9;
-                        var months = properties.Parameter10;
-                        scheduleParameters = Scheduleparameters(scheduleParameters, moString, interval, intervalType, durationHours, durationMinutes, days, months);
+                        scheduleParameters = DateParameter(scheduleParameters, property, schedule, sdValues);
+                        var interval = property.Parameter5;
+                        var intervalType = property.Parameter6;
+                        var durationHours = property.Parameter7;
+                        var durationMinutes = property.Parameter8;
+                        var days = property.Parameter9;
+                        var months = property.Parameter10;
+                        scheduleParameters = AppendScheduleOptions(scheduleParameters, moString, interval, intervalType, durationHours, durationMinutes, days, months);
                         break;
                     }
                 }
@@ -194,7 +194,7 @@ namespace Rentadex.PackageAgent
             return schedule;
         }
 
-        private static string Scheduleparameters(string scheduleParameters, string moString, string interval, string intervalType, string durationHours, string durationMinutes, string days, string months)
+        private static string AppendScheduleOptions(string scheduleParameters, string moString, string interval, string intervalType, string durationHours, string durationMinutes, string days, string months)
         {
             // Repeat options are only appended when both interval and hours are set; the others
             // are joined as given, even if empty.
@@ -212,27 +212,27 @@ namespace Rentadex.PackageAgent
             scheduleParameters = schedule;
             if (sdValues.Length >= 2)
             {
-                var parameter3 = sdValues[0];
-                var parameter4 = sdValues[1];
-                parameter3 = parameter3.Trim();
+                var startDate = sdValues[0];
+                var startTime = sdValues[1];
+                startDate = startDate.Trim();
                 // An unparseable date makes Convert.ToDateTime throw out of ScheduleParameters.
-                var dtSDMo = Convert.ToDateTime(parameter3.Replace("/SD", "").Trim(), System.Globalization.CultureInfo.InvariantCulture);
+                var dtSDMo = Convert.ToDateTime(startDate.Replace("/SD", "").Trim(), System.Globalization.CultureInfo.InvariantCulture);
                 // Dates are rewritten as month/day/year, e.g. "2024-03-05" becomes "/SD
                 // 03/05/2024", whatever the culture.
-                parameter3 = string.Format(System.Globalization.CultureInfo.InvariantCulture, "/SD {0:D2}/{1:D2}/{2:D4}", dtSDMo.Month, dtSDMo.Day, dtSDMo.Year);
-                parameter4 = parameter4.Trim();
-                scheduleParameters = schedule + " " + parameter3 + " " + parameter4;
+                startDate = string.Format(System.Globalization.CultureInfo.InvariantCulture, "/SD {0:D2}/{1:D2}/{2:D4}", dtSDMo.Month, dtSDMo.Day, dtSDMo.Year);
+                startTime = startTime.Trim();
+                scheduleParameters = schedule + " " + startDate + " " + startTime;
             }
             var edValues = property.Parameter4.Split('#');
             if (edValues.Length >= 2)
             {
-                var parameter41 = edValues[0];
-                var parameter42 = edValues[1];
-                parameter41 = parameter41.Trim();
-                var dtEDMo = Convert.ToDateTime(parameter41.Replace("/ED", "").Trim(), System.Globalization.CultureInfo.InvariantCulture);
-                parameter41 = string.Format(System.Globalization.CultureInfo.InvariantCulture, "/ED {0:D2}/{1:D2}/{2:D4}", dtEDMo.Month, dtEDMo.Day, dtEDMo.Year);
-                parameter42 = parameter42.Trim();
-                scheduleParameters = scheduleParameters + " " + parameter41 + " " + parameter42;
+                var endDate = edValues[0];
+                var endTime = edValues[1];
+                endDate = endDate.Trim();
+                var dtEDMo = Convert.ToDateTime(endDate.Replace("/ED", "").Trim(), System.Globalization.CultureInfo.InvariantCulture);
+                endDate = string.Format(System.Globalization.CultureInfo.InvariantCulture, "/ED {0:D2}/{1:D2}/{2:D4}", dtEDMo.Month, dtEDMo.Day, dtEDMo.Year);
+                endTime = endTime.Trim();
+                scheduleParameters = scheduleParameters + " " + endDate + " " + endTime;
             }
             return scheduleParameters;
         }
@@ -243,7 +243,7 @@ namespace Rentadex.PackageAgent
         /// </summary>
         public static List<ScheduledTaskEntry> GetScheduledTasks()
         {
-            var tags = new List<ScheduledTaskEntry>();
+            var scheduledTasks = new List<ScheduledTaskEntry>();
             try
             {
                 var st = new ScheduledTasks();
@@ -262,7 +262,7 @@ namespace Rentadex.PackageAgent
                             var jobId = parameters.Substring(index + 7);
                             var jobName = name.Replace(".job", "");
                             var entry = new ScheduledTaskEntry { Name = jobName, JobId = jobId };
-                            tags.Add(entry);
+                            scheduledTasks.Add(entry);
                         }
                         task.Close();
                     }
@@ -276,7 +276,7 @@ namespace Rentadex.PackageAgent
             {
                 EngineEventLog.LogError("GetScheduledTasks Exception: " + ex.Message);
             }
-            return tags;
+            return scheduledTasks;
         }
     }
 }

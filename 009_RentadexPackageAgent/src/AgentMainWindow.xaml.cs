@@ -289,8 +289,8 @@ namespace Rentadex.PackageAgent
                 FileInfo fileInfo = new FileInfo(fullPath);
                 string name = fileInfo.Name;
                 // A package opened by hand is recorded with job id 0 and the pack command.
-                bool l = _documentManager.OpenDocument(fullPath);
-                if (l)
+                bool opened = _documentManager.OpenDocument(fullPath);
+                if (opened)
                 {
                     AgentPackageStatus packageInfo = new AgentPackageStatus
                     {
@@ -1667,11 +1667,11 @@ namespace Rentadex.PackageAgent
                         EngineEventLog.LogError("Exception reading xml file: " + e.Message);
                     }
 
-                    byte[] data2 = Rentadex.PackageEngine.PackageEngine.PackString(data);
+                    byte[] packedData = Rentadex.PackageEngine.PackageEngine.PackString(data);
 
                     // A failed plain inventory upload is only logged. Unlike custom inventory, it
                     // is not queued for retry.
-                    if (_clientServiceWrapper.UploadInventoryData(data2))
+                    if (_clientServiceWrapper.UploadInventoryData(packedData))
                     {
                         EngineEventLog.LogInfo("Uploaded Inventory File");
                     }
@@ -1749,12 +1749,12 @@ namespace Rentadex.PackageAgent
                         EngineEventLog.LogError("Exception Reading Inventory File: " + e.Message);
                     }
 
-                    byte[] data2 = Rentadex.PackageEngine.PackageEngine.PackString(data);
+                    byte[] packedData = Rentadex.PackageEngine.PackageEngine.PackString(data);
                     // Send to Client Service to upload
 
                     try
                     {
-                        if (_clientServiceWrapper.UploadCustomInventoryData(data2))
+                        if (_clientServiceWrapper.UploadCustomInventoryData(packedData))
                         {
                             EngineEventLog.LogInfo("Uploaded Custom Inventory File");
                             uploadResult = true;
@@ -1799,16 +1799,16 @@ namespace Rentadex.PackageAgent
                             currentTime.Minute, currentTime.Millisecond);
                         EngineEventLog.LogInfo("uploadResult is false copy " + fileName + " to " + newFileName);
                         File.Copy(fileName, newFileName);
-                        var csle = new FileEntry
+                        var queuedEntry = new FileEntry
                         {
                             JobId = this._clientServiceWrapper.JobId,
                             FileName = newFileName
                         };
 
-                        EngineEventLog.LogInfo($"uploadResult is false entry {csle}");
+                        EngineEventLog.LogInfo($"uploadResult is false entry {queuedEntry}");
                         // The queue is saved as soon as the entry is added, so the entry survives
                         // if the agent exits early.
-                        CustomInventoryQueue.Instance.FileEntries.Add(csle);
+                        CustomInventoryQueue.Instance.FileEntries.Add(queuedEntry);
                         CustomInventoryQueue.SaveSettings();
                         string diffFileName = AgentConfiguration.DataFolder;
                         diffFileName += @"\Inventory\CustomInventoryDiff.xml";

@@ -15,15 +15,15 @@ namespace Rentadex.PackageAgent
         public static bool IsAgentVisible()
         {
             // Reads the local-machine hive despite the variable name.
-            var currentUserKey = Registry.LocalMachine;
+            var localMachineKey = Registry.LocalMachine;
             try
             {
-                var userKey = currentUserKey.OpenSubKey("SOFTWARE\\RENTADEX\\NextGenDMClient");
+                var clientKey = localMachineKey.OpenSubKey("SOFTWARE\\RENTADEX\\NextGenDMClient");
                 var value = 0;
-                if (userKey != null)
+                if (clientKey != null)
                 {
-                    var ss = userKey.GetValue(CstrPakAgentState);
-                    if (ss != null && !Int32.TryParse(ss.ToString(), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out value))
+                    var agentStateValue = clientKey.GetValue(CstrPakAgentState);
+                    if (agentStateValue != null && !Int32.TryParse(agentStateValue.ToString(), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out value))
                     {
                         value = 0;
                     }
@@ -44,7 +44,7 @@ namespace Rentadex.PackageAgent
             }
             finally
             {
-                currentUserKey.Close();
+                localMachineKey.Close();
             }
         }
     }
