@@ -23,7 +23,7 @@ namespace DeviceManagement.Tests
         private static TVRegistryHelper PrepareRegistry()
         {
             var registry = new TVRegistryHelper();
-            registry.SetValue(TVResponse.OSType + "ClientID", "123456789");
+            registry.SetValue(TVResponse.RegistryKeyPath + "ClientID", "123456789");
             registry.SetValue(Inventory + "\\DeviceID", "");
             registry.SetValue(Inventory + "\\TeamViewerStatus", "");
             return registry;

@@ -25,7 +25,7 @@ namespace SelraRel
         private string alias = string.Empty;
         private static Uri baseaddress;
         private static TVRegistryHelper registryoperation;
-        private readonly APIDelegate callptr;
+        private readonly APIDelegate registrationSteps;
       
         /// <summary>
         /// initilize apis to refer apidelegate
@@ -43,10 +43,10 @@ namespace SelraRel
             GetRemoteControlID();           
             // Order matters: the list fills deviceInfo, the alias is needed by both update steps,
             // and UpdateGroup may set device_id for UpdateAlias.
-            callptr += GetAllDevice;
-            callptr += GetAlias;
-            callptr += UpdateGroup;
-            callptr += UpdateAlias;
+            registrationSteps += GetAllDevice;
+            registrationSteps += GetAlias;
+            registrationSteps += UpdateGroup;
+            registrationSteps += UpdateAlias;
         }
         /// <summary>
         /// Invoke method for APIDelegate
@@ -56,7 +56,7 @@ namespace SelraRel
             // The ID always starts with "r", so a length of 1 means nothing was read from the
             // registry.
             if (remoteControlID.Length > 1)
-                callptr.Invoke();
+                registrationSteps.Invoke();
             else
               registryoperation.SetValue(AppSettings.RegTeamViewerInventory + "\\TeamViewerStatus",
                    ((int)TeamViewerStatus.APIFailure).ToString(System.Globalization.CultureInfo.InvariantCulture), RegistryValueKind.String);
@@ -65,13 +65,13 @@ namespace SelraRel
         /// The ProgramFiles(x86) variable exists only on 64-bit Windows, which picks the 64-bit key
         /// path.
         /// </summary>
-        public static string OSType => Environment.GetEnvironmentVariable("ProgramFiles(x86)") == null ? AppSettings.TV32 : AppSettings.TV64;
+        public static string RegistryKeyPath => Environment.GetEnvironmentVariable("ProgramFiles(x86)") == null ? AppSettings.TV32 : AppSettings.TV64;
         /// <summary>
         /// Get remote control id from registry
         /// </summary>
         private void GetRemoteControlID()
         {         
-            var key = OSType + "ClientID";
+            var key = RegistryKeyPath + "ClientID";
             // 5 minutes at 5-second steps gives at most 60 reads before giving up.
             var maxRetryDuration = TimeSpan.FromMinutes(5);
             var retryInterval = TimeSpan.FromSeconds(5);
@@ -143,12 +143,12 @@ namespace SelraRel
                     {
                         // baseaddress must end with a slash, otherwise the ID is glued onto the
                         // last path segment.
-                        var geturi = new Uri(baseaddress + deviceInfo.device_id);
+                        var deviceUri = new Uri(baseaddress + deviceInfo.device_id);
                         deviceInfo.alias = alias;
                         var uploadString = JsonConvert.SerializeObject(deviceInfo);
                         // Add on a header that is already set replaces the value.
                         client.Headers.Add("Content-Type", "application/json");
-                        client.UploadString(geturi, "PUT", uploadString);                       
+                        client.UploadString(deviceUri, "PUT", uploadString);                       
                         AppEventLog.LogInformationMessage("Alias Updated Successfully.");
                         registryoperation.SetValue(AppSettings.RegTeamViewerInventory + "\\TeamViewerStatus",
                         ((int)TeamViewerStatus.APISuccessful).ToString(System.Globalization.CultureInfo.InvariantCulture), RegistryValueKind.String);
