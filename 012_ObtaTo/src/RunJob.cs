@@ -157,10 +157,10 @@ namespace ObtaTo
                             // SingleOrDefault throws when two DownloadJob entries match one
                             // folder. The catch below then logs it and leaves that package out of
                             // the list.
-                            var firstedown = tempDown.SingleOrDefault();
-                            if (firstedown != null)
+                            var matchingJob = tempDown.SingleOrDefault();
+                            if (matchingJob != null)
                             {
-                                var xStatus = firstedown.Element("jobexecutionstatus");
+                                var xStatus = matchingJob.Element("jobexecutionstatus");
                                 if (xStatus != null)
                                 {
                                     job.Jobexecutionstatus = xStatus.Value;

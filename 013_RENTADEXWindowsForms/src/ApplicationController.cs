@@ -307,7 +307,7 @@ namespace RENTADEX.Windows.Forms
 
 					// Chinese region codes are mapped to the codes used in the file, for example
 					// zh-TW becomes zh-CHT.
-					cultureInfoCode = maplanguages(cultureInfoCode);
+					cultureInfoCode = MapToResourceCulture(cultureInfoCode);
 
 					foreach(XmlNode node in doc.SelectSingleNode("root"))
 					{
@@ -664,26 +664,26 @@ namespace RENTADEX.Windows.Forms
 			timer.Elapsed += new ElapsedEventHandler(UpdateRunningProcesses);
 			timer.Start();
 		}
-		public static string maplanguages(string languagename)
+		public static string MapToResourceCulture(string cultureCode)
 		{
 			// Names without a mapping are returned unchanged, including null.
-			string Languagecode=null;
-			switch (languagename)
+			string resourceCulture=null;
+			switch (cultureCode)
 			{
 				case "zh-CN":
 				case "zh-SG":
-					Languagecode = "zh-CHS";
+					resourceCulture = "zh-CHS";
 					break;
 				case "zh-TW":
 				case "zh-MO":
 				case "zh-HK":
-					Languagecode = "zh-CHT";
+					resourceCulture = "zh-CHT";
 					break;
 				default:
-					Languagecode = languagename;
+					resourceCulture = cultureCode;
 					break;
 			}
-			return Languagecode;
+			return resourceCulture;
 		}
 
         #endregion

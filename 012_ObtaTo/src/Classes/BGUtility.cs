@@ -224,10 +224,10 @@ namespace ObtaTo.Classes
         {
             try
             {
-                var ansycGetSMBIOSData = Observable.ToAsync<string, string, string>(GetWmiInfoByLocation);
+                var getWmiInfoAsync = Observable.ToAsync<string, string, string>(GetWmiInfoByLocation);
                 // The subscription handle is not kept, so the update cannot be cancelled once
                 // started.
-                IDisposable disposable = ansycGetSMBIOSData(location, name)
+                IDisposable disposable = getWmiInfoAsync(location, name)
                                         .ObserveOn(ctrl)
                                         .Subscribe(x =>
                                         {
@@ -248,8 +248,8 @@ namespace ObtaTo.Classes
         {
             try
             {
-                var ansycGetSMBIOSData = Observable.ToAsync<string>(GetBluetoothVersion);
-                IDisposable disposable = ansycGetSMBIOSData()
+                var getBluetoothVersionAsync = Observable.ToAsync<string>(GetBluetoothVersion);
+                IDisposable disposable = getBluetoothVersionAsync()
                                         .ObserveOn(ctrl)
                                         .Subscribe(x =>
                                         {
