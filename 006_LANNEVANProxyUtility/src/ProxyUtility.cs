@@ -1008,21 +1008,21 @@ namespace LANNEVAN.ProxyUtility
 
 				// A null assembly directory throws here and ends up as a message in msg through
 				// the catch below.
-				string lantariaProxy = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) ?? throw new InvalidOperationException(), ProxyAppName);
-				if (File.Exists(lantariaProxy))
+				string proxyAppPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) ?? throw new InvalidOperationException(), ProxyAppName);
+				if (File.Exists(proxyAppPath))
 				{
 
-					Global.EventLogger.WriteInfo(new LogMessage { Message = $"File is available: {lantariaProxy}" });
+					Global.EventLogger.WriteInfo(new LogMessage { Message = $"File is available: {proxyAppPath}" });
 					// The proxy app is started only if its signature check passes. Otherwise the
 					// reason is added to msg.
-					Tuple<bool, string> certCheck = Global.VerifyCertificate(lantariaProxy);
+					Tuple<bool, string> certCheck = Global.VerifyCertificate(proxyAppPath);
 					if (certCheck.Item1)
 					{
-						msg.AppendLine($"Valid Certificate: {lantariaProxy}");
+						msg.AppendLine($"Valid Certificate: {proxyAppPath}");
 
 						// Launched through ApplicationLoader so that it runs outside the service
 						// session, without waiting for it to exit.
-						ApplicationLoader.StartProcessAndBypassUAC(lantariaProxy, url, out _);
+						ApplicationLoader.StartProcessAndBypassUAC(proxyAppPath, url, out _);
 					}
 					else
 					{

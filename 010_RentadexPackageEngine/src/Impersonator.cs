@@ -83,15 +83,13 @@ namespace Rentadex.PackageEngine
                 try
                 {
                     // Reverting first makes the logon, duplication and profile load run under the
-                    // process identity, not an earlier impersonation. Logon provider 0 is the
-                    // default provider. The primary token is duplicated at level 2,
-                    // SecurityImpersonation.
+                    // process identity, not an earlier impersonation.
                     if (SafeNativeMethods.RevertToSelf())
                     {
-                        if (SafeNativeMethods.LogonUser(userName, domainName, password, (int)loginType, 0, ref token) != 0)
+                        if (SafeNativeMethods.LogonUser(userName, domainName, password, (int)loginType, SafeNativeMethods.LOGON32_PROVIDER_DEFAULT, ref token) != 0)
                         {
                             // get an impersonation token
-                            if (SafeNativeMethods.DuplicateToken(token, 2, ref _impersonationToken) != 0)
+                            if (SafeNativeMethods.DuplicateToken(token, (int)SafeNativeMethods.SECURITY_IMPERSONATION_LEVEL.SecurityImpersonation, ref _impersonationToken) != 0)
                             {
                                 // E.g. domain "CORP" and user "bob" give "CORP\bob", which is
                                 // matched against each hive's account name.
@@ -145,12 +143,12 @@ namespace Rentadex.PackageEngine
                         domainName, userName));
         }
 
-        private void IterateOverUsers(string uname, RegistryKey users, string[] keynames)
+        private void IterateOverUsers(string accountName, RegistryKey users, string[] keynames)
         {
             // Every key is checked; if several match, the last match is kept.
-            foreach (var user in keynames)
+            foreach (var sidKeyName in keynames)
             {
-                ImpersonatorCurrentUserKey(uname, users, user);
+                ImpersonatorCurrentUserKey(accountName, users, sidKeyName);
             }
         }
 
@@ -166,21 +164,21 @@ namespace Rentadex.PackageEngine
             }
         }
 
-        private void ImpersonatorCurrentUserKey(string uname, RegistryKey users, string user)
+        private void ImpersonatorCurrentUserKey(string accountName, RegistryKey users, string sidKeyName)
         {
             // Only SID-named keys, such as "S-1-5-21-...", are checked; their "_Classes"
             // companions are skipped.
-            if (user.StartsWith("S") && !user.EndsWith("Classes"))
+            if (sidKeyName.StartsWith("S") && !sidKeyName.EndsWith("Classes"))
             {
-                EngineEventLog.LogInfo("User key: " + user);
-                var sid = new SecurityIdentifier(user);
+                EngineEventLog.LogInfo("User key: " + sidKeyName);
+                var sid = new SecurityIdentifier(sidKeyName);
                 var account = sid.Translate(typeof (NTAccount)).Value;
                 EngineEventLog.LogInfo("Account: " + account);
                 // Case-insensitive account comparison. The matching key is opened read-only.
-                if (account.ToUpper() == uname.ToUpper())
+                if (account.ToUpper() == accountName.ToUpper())
                 {
                     _curUserKey?.Dispose();
-                    _curUserKey = users.OpenSubKey(user);
+                    _curUserKey = users.OpenSubKey(sidKeyName);
                 }
             }
         }
@@ -238,7 +236,7 @@ namespace Rentadex.PackageEngine
                         return;
                     }
                     // get an impersonation token
-                    if (SafeNativeMethods.DuplicateToken(token, 2, ref _impersonationToken) != 0)
+                    if (SafeNativeMethods.DuplicateToken(token, (int)SafeNativeMethods.SECURITY_IMPERSONATION_LEVEL.SecurityImpersonation, ref _impersonationToken) != 0)
                     {
                         // This path loads no profile and sets no HKCU key.
                         var wi = new WindowsIdentity(_impersonationToken);
