@@ -470,7 +470,7 @@ namespace NextGenDMClientWebSvc
             {
                 // Blocks on the relay lookup with .Result, so any exception from it comes back
                 // wrapped in an AggregateException.
-                var url = RelayServerDownload.DownloadFormRelayServer(requestUrls).Result;
+                var url = RelayServerDownload.DownloadFromRelayServer(requestUrls).Result;
                 requestUrls = new List<string> { url };
 
                 // The relay result replaces the mirror list, so with a relay only its single

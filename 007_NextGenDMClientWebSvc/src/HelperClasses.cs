@@ -182,8 +182,8 @@ namespace NextGenDMClientWebSvc
             {
                 // Accepts a 36-character hex GUID with or without braces. Because each brace is
                 // optional on its own, "{...}" with only one brace also matches.
-                Regex isGuid = new Regex("^(\\{{0,1}([0-9a-fA-F]){8}-([0-9a-fA-F]){4}-([0-9a-fA-F]){4}-([0-9a-fA-F]){4}-([0-9a-fA-F]){12}\\}{0,1})$");
-                retVal = isGuid.IsMatch(expression);
+                Regex guidRegex = new Regex("^(\\{{0,1}([0-9a-fA-F]){8}-([0-9a-fA-F]){4}-([0-9a-fA-F]){4}-([0-9a-fA-F]){4}-([0-9a-fA-F]){12}\\}{0,1})$");
+                retVal = guidRegex.IsMatch(expression);
             }
             return retVal;
         }
@@ -398,8 +398,8 @@ namespace NextGenDMClientWebSvc
         {
             try
             {
-                var op = AppSettingsBase.AuthorizeExecutable.Split(',').ToList().Any(str => { return fileName.Contains(str) == true; });
-                if (op)
+                var isAuthorized = AppSettingsBase.AuthorizeExecutable.Split(',').ToList().Any(str => { return fileName.Contains(str) == true; });
+                if (isAuthorized)
                 {
                     EventLogger.WriteInfo(new LANNEVAN.Logger.LogMessage() { Message = "Available in configuration:Filename:" + fileName });
                     return true;

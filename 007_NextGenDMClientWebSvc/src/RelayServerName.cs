@@ -29,7 +29,7 @@ namespace LANNEVAN.Utility
         }
     }
 
-    public class GetRelayServer
+    public class RelayServerFinder
     {
         public Task<RelayServerName> FindRelay()
         {

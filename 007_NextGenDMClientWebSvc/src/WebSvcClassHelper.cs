@@ -48,10 +48,10 @@ namespace NextGenDMClientWebSvc
         private const string ScheduledLastRun = @"\SchedLastRun";
         private const string LastConnected = @"\LastConnected";
         private const string DateDiscovered = @"\DateDiscovered";
-        private const string ClientList = "\\ClientList.jobs";
+        private const string ClientListFileName = "\\ClientList.jobs";
         #endregion NextGenDM Registry Members
         private const string FileRegex = @"([^/|\\]*)\.[^.]*$";
-        private static readonly string ClientSvcJobFileName = AppSettingsBase.DataLocation + ClientList;
+        private static readonly string ClientSvcJobFileName = AppSettingsBase.DataLocation + ClientListFileName;
         private static readonly DownloadHelper DownloadHelper = new DownloadHelper();
         private const string ERROR_MSG = "{0}: A client-server communication issue was detected. Please contact technical support to ensure the device will get updates.";
 
@@ -1926,11 +1926,11 @@ namespace NextGenDMClientWebSvc
                 // this command checks if the windows powershell feature is enabled
                 var result = RunDISMCommand(@"DISM /online /GET-Featureinfo /FeatureName:MicrosoftWindowsPowerShellV2Root");
                 // extracting the state of the feature from Get-Featureinfo command result 
-                string booKeyWord = "State";
-                if (result.Contains(booKeyWord))
+                string stateKeyword = "State";
+                if (result.Contains(stateKeyword))
                 {
                     //we need to get text from state to NewLine feed
-                    int startIndex = result.IndexOf(booKeyWord, 0) + booKeyWord.Length;
+                    int startIndex = result.IndexOf(stateKeyword, 0) + stateKeyword.Length;
                     // This relies on a newline after the State line. If none is found, IndexOf
                     // returns -1, Substring throws, and the catch logs it.
                     int endIndex = result.IndexOf("\n", startIndex);

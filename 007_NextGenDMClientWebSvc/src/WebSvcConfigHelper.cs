@@ -489,11 +489,11 @@ namespace NextGenDMClientWebSvc
                 {
                     throw new System.Exception("Cannot connect to service");
                 }
-                string log = ConfigurationManager.AppSettings["ProxyTesting"];
-                bool bog;
+                string proxyTestingSetting = ConfigurationManager.AppSettings["ProxyTesting"];
+                bool proxyTestingEnabled;
                 // Proxy details are logged only when the ProxyTesting app setting parses as true;
                 // a missing or invalid value logs nothing.
-                if (!string.IsNullOrWhiteSpace(log) && bool.TryParse(log, out bog) && bog)
+                if (!string.IsNullOrWhiteSpace(proxyTestingSetting) && bool.TryParse(proxyTestingSetting, out proxyTestingEnabled) && proxyTestingEnabled)
                 {
                     EventLogger.WriteEvent_Information(proxyData.ToString());
                 }
@@ -589,9 +589,9 @@ namespace NextGenDMClientWebSvc
                 {
                     throw new System.Exception("Cannot connect to service");
                 }
-                string log = ConfigurationManager.AppSettings["ProxyTesting"];
-                bool bog;
-                if (!string.IsNullOrWhiteSpace(log) && bool.TryParse(log, out bog) && bog)
+                string proxyTestingSetting = ConfigurationManager.AppSettings["ProxyTesting"];
+                bool proxyTestingEnabled;
+                if (!string.IsNullOrWhiteSpace(proxyTestingSetting) && bool.TryParse(proxyTestingSetting, out proxyTestingEnabled) && proxyTestingEnabled)
                 {
                     EventLogger.WriteEvent_Information(proxyData.ToString());
                 }

@@ -508,7 +508,7 @@ namespace NextGenDMClientWebSvc.Download
                 {
                     // Blocks on the async relay lookup; the relay path returns an empty string on
                     // its own failures.
-                    urlList = new List<string>{ RelayServerDownload.DownloadFormRelayServer(urlList).Result};
+                    urlList = new List<string>{ RelayServerDownload.DownloadFromRelayServer(urlList).Result};
                     if (urlList.Count != 1 || String.IsNullOrEmpty(urlList[0]) )
                     {
                         fileSizeCheck = 0;

@@ -69,31 +69,31 @@ namespace NextGenDMClientWebSvc.Download
     /// </summary>
     public static class RelayServerDownload
     {
-        public static async Task<string> DownloadFormRelayServer( List<string> urlList )
+        public static async Task<string> DownloadFromRelayServer( List<string> urlList )
         {
             string url = urlList.FirstOrDefault();
             try
             {
                 // Registry.LocalMachine converts to its name, giving a full key path for
                 // Registry.GetValue.
-                var xlsRegPath = Registry.LocalMachine+ $"{Resources.LantariaRegPath}";
+                var lantariaKeyPath = Registry.LocalMachine+ $"{Resources.LantariaRegPath}";
 
                 var request = new RelayRequest
                 {
-                    ProgramGuid = Guid.Parse(Registry.GetValue( xlsRegPath, Resources.OEProgramGUID, string.Empty)?.ToString()),
-                    AssetGuid = Guid.Parse( Registry.GetValue( xlsRegPath, Resources.OEAssetGUID , string.Empty )?.ToString()),
-                    AssetIdentifier = Guid.Parse( Registry.GetValue( xlsRegPath, Resources.OEIdentifierGUID , string.Empty )?.ToString()),
+                    ProgramGuid = Guid.Parse(Registry.GetValue( lantariaKeyPath, Resources.OEProgramGUID, string.Empty)?.ToString()),
+                    AssetGuid = Guid.Parse( Registry.GetValue( lantariaKeyPath, Resources.OEAssetGUID , string.Empty )?.ToString()),
+                    AssetIdentifier = Guid.Parse( Registry.GetValue( lantariaKeyPath, Resources.OEIdentifierGUID , string.Empty )?.ToString()),
                     PackageName = url
 
                 };
 
-                var useHttp = bool.Parse((Registry.GetValue(xlsRegPath, Resources.HttpRelayEnabled, "false") ?? "false").ToString());
-                LantariaSvcLog.LogInfo($"DownloadFromRelayServer: HttpRelayEnabled, value { Registry.GetValue(xlsRegPath, Resources.HttpRelayEnabled, "false") }");
+                var useHttp = bool.Parse((Registry.GetValue(lantariaKeyPath, Resources.HttpRelayEnabled, "false") ?? "false").ToString());
+                LantariaSvcLog.LogInfo($"DownloadFromRelayServer: HttpRelayEnabled, value { Registry.GetValue(lantariaKeyPath, Resources.HttpRelayEnabled, "false") }");
                 LantariaSvcLog.LogInfo($"DownloadFromRelayServer: useHttp, value {useHttp}");
 
 
-                var rs = new GetRelayServer();
-                var findRelayTask = rs.FindRelay();
+                var relayFinder = new RelayServerFinder();
+                var findRelayTask = relayFinder.FindRelay();
 
                 // The LAN relay is preferred over the WAN relay. Without useHttp the scheme is
                 // https. Result blocks on the lookup.
@@ -130,9 +130,9 @@ namespace NextGenDMClientWebSvc.Download
 
                         if (response.IsSuccessStatusCode)
                         {
-                            var response1 = await ParseWebData(response.Content);
+                            var packageResponse = await ParseWebData(response.Content);
 
-                            var packageList = response1.PackageNames;
+                            var packageList = packageResponse.PackageNames;
 
 
                             // ParseWebData gives at most one package.
@@ -178,7 +178,7 @@ namespace NextGenDMClientWebSvc.Download
         /// </summary>
         static async Task<PackageResponse> ParseWebData(HttpContent data)
         {
-            var datat = new PackageResponse();
+            var packageResponse = new PackageResponse();
 
             var rawData = await data.ReadAsStringAsync();
 
@@ -242,13 +242,13 @@ namespace NextGenDMClientWebSvc.Download
                     if (null != groups && groups.Count == 5 && groups[1].Success && groups[1].Value == "Result")
                     {
 
-                        datat.Result = Convert.ToBoolean(groups[4].Value);
+                        packageResponse.Result = Convert.ToBoolean(groups[4].Value);
                         continue;
                     }
 
                     if (null != groups && groups.Count == 5 && groups[1].Success && groups[1].Value == "Message")
                     {
-                        datat.Message = new List<string> { groups[3].Value };
+                        packageResponse.Message = new List<string> { groups[3].Value };
                         continue;
                     }
 
@@ -257,10 +257,10 @@ namespace NextGenDMClientWebSvc.Download
             }
 
             // A package counts only when it has a non-blank URL.
-            datat.PackageNames = !string.IsNullOrWhiteSpace(package.URL) ? new List<LantariaPackage> { package } : new List<LantariaPackage>();
+            packageResponse.PackageNames = !string.IsNullOrWhiteSpace(package.URL) ? new List<LantariaPackage> { package } : new List<LantariaPackage>();
 
 
-            return datat;
+            return packageResponse;
         }
 
     }
