@@ -70,10 +70,10 @@ namespace Rentadex.PackageEngine
                     resourceList += "##";
                 }
 
-                string resourceName2 = assembly.GetName().Name;
-                resourceName2 = resourceName2 + ".Cmds." + fileName;
+                string resourceName = assembly.GetName().Name;
+                resourceName = resourceName + ".Cmds." + fileName;
 
-                using (Stream stream = assembly.GetManifestResourceStream(resourceName2))
+                using (Stream stream = assembly.GetManifestResourceStream(resourceName))
                 {
                     if (stream != null)
                     {

@@ -283,10 +283,10 @@ namespace Rentadex.PackageEngine
             {
                 // The end date and time default to the moment of this call, so start and end are
                 // equal, give or take the gap between the two clock reads.
-                DateTime now2 = DateTime.Now;
-                TimeSpan timeOfDay2 = now2.TimeOfDay;
-                string text2 = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}:{1}:{2}", timeOfDay2.Hours, timeOfDay2.Minutes, timeOfDay2.Seconds);
-                _parameter4 = "/ED " + now2.Month + "/" + now2.Day + "/" + now2.Year + " # /ET " + text2;
+                DateTime endNow = DateTime.Now;
+                TimeSpan endTimeOfDay = endNow.TimeOfDay;
+                string endTimeText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}:{1}:{2}", endTimeOfDay.Hours, endTimeOfDay.Minutes, endTimeOfDay.Seconds);
+                _parameter4 = "/ED " + endNow.Month + "/" + endNow.Day + "/" + endNow.Year + " # /ET " + endTimeText;
             }
             if (string.IsNullOrEmpty(_parameter5))
             {

@@ -309,11 +309,11 @@ namespace LANTARIACustomBootStrapper.ViewModels
 				}
 
 				bool setEulaPassed = false;
-				using (Stream steamResource = Assembly.GetExecutingAssembly().GetManifestResourceStream(languageResource))
+				using (Stream resourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(languageResource))
 				{
-					if (steamResource != null)
+					if (resourceStream != null)
 					{
-						using (StreamReader sr = new StreamReader(steamResource))
+						using (StreamReader sr = new StreamReader(resourceStream))
 						{
 							eula = sr.ReadToEnd();
 							setEulaPassed = true;
@@ -327,11 +327,11 @@ namespace LANTARIACustomBootStrapper.ViewModels
 				if (!setEulaPassed)
 				{
 					languageResource = "LANTARIACustomBootStrapper.Lang.EULA.rtf";
-					using (Stream steamResource = Assembly.GetExecutingAssembly().GetManifestResourceStream(languageResource))
+					using (Stream resourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(languageResource))
 					{
-						if (steamResource != null)
+						if (resourceStream != null)
 						{
-							using (StreamReader sr = new StreamReader(steamResource))
+							using (StreamReader sr = new StreamReader(resourceStream))
 							{
 								eula = sr.ReadToEnd();
 							}
