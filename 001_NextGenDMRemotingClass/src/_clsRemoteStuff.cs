@@ -62,7 +62,7 @@ namespace NextGenDMRemotingClass
 			        catch // The target object has been removed, somehow...
 			        {
 				        // Marked method no longer exists, 
-				        TheOneEvent = (RemoteEventCallback) Delegate.Remove(TheOneEvent, subscriber) as RemoteEventCallback;
+				        TheOneEvent = (RemoteEventCallback) Delegate.Remove(TheOneEvent, subscriber);
 				        // A listener that throws is taken off the event, so later messages skip
 				        // it.
 				        System.Console.WriteLine("Removed missing event handler @ remoteobj.");

@@ -105,19 +105,19 @@ namespace RENTADEX.Configuration
 
         /// <summary>
         /// The numeric initializers below are what the getters return until a configured value
-        /// parses. Convert.ToInt32("7") is simply 7.
+        /// parses.
         /// </summary>
-        private static int _nPurgeOlderThan = Convert.ToInt32("7");
+        private static int _nPurgeOlderThan = 7;
 
-        private static int _readinessCheckRetryCount = Convert.ToInt32("40");
+        private static int _readinessCheckRetryCount = 40;
 
-        private static int _readinessCheckShowLimit = Convert.ToInt32("0");
+        private static int _readinessCheckShowLimit = 0;
 
-        private static int _readinessCheckOnRestartTimeDelay = Convert.ToInt32("120");
+        private static int _readinessCheckOnRestartTimeDelay = 120;
 
-        private static int _bitsTransientErrorCountLimit = Convert.ToInt32("1");
+        private static int _bitsTransientErrorCountLimit = 1;
 
-        private static uint _bitsTransientErrorProgressTimeoutInHours = Convert.ToUInt32("1");
+        private static uint _bitsTransientErrorProgressTimeoutInHours = 1;
 
         private static string _serialNumberType = string.Empty;
 
@@ -128,16 +128,16 @@ namespace RENTADEX.Configuration
         /// <summary>
         /// 2147483647 is int.MaxValue.
         /// </summary>
-        private static int _nMaxReceivedMessageSize = Convert.ToInt32("2147483647");
+        private static int _nMaxReceivedMessageSize = int.MaxValue;
 
-        private static int _webSvcTimeOut = Convert.ToInt32("3");
+        private static int _webSvcTimeOut = 3;
 
         private static bool _useDefaultWebProxy = true;
 
         /// <summary>
         /// 131072 is 128 × 1024.
         /// </summary>
-        private static int _chunkSize = Convert.ToInt32("131072");
+        private static int _chunkSize = 131072;
 
         private static string _cultureInfo = "en-US";
 
@@ -151,14 +151,14 @@ namespace RENTADEX.Configuration
 
         private static string _enableMessagingAppText = string.Empty;
 
-        private static uint _bitsNoProgressTimeout = Convert.ToUInt32("300");
+        private static uint _bitsNoProgressTimeout = 300;
 
         /// <summary>
         /// 120 seconds is the two-minute window described on BitsMinimumRetryDelay.
         /// </summary>
-        private static uint _bitsMinimumRetryDelay = Convert.ToUInt32("120");
+        private static uint _bitsMinimumRetryDelay = 120;
 
-        private static uint _windowsUpdateStuckProgressLimit = Convert.ToUInt32("3");
+        private static uint _windowsUpdateStuckProgressLimit = 3;
 
         public static string MinimumTimeBetweenCallsToServiceFunctionInMinutes
         {

@@ -262,7 +262,7 @@ namespace LANNEVAN.ProxyUtility
 					WebResponse response = request.GetResponse();
 					if (response.GetType() == typeof(HttpWebResponse) && ((HttpWebResponse)response).StatusCode == HttpStatusCode.OK)
 					{
-						((HttpWebResponse)response).Close();
+						response.Close();
 					}
 
 					if (debug)
@@ -787,7 +787,7 @@ namespace LANNEVAN.ProxyUtility
 			// its finally block.
 			if (response.GetType() == typeof(HttpWebResponse) && ((HttpWebResponse)response).StatusCode == HttpStatusCode.OK)
 			{
-				((HttpWebResponse)response).Close();
+				response.Close();
 			}
 
 			// Same rule as GetRawProxy: a resolved proxy URI equal to the URL means no proxy was

@@ -354,7 +354,7 @@ namespace Rentadex.PackageAgent
 
                 // Splits on every colon, so "a: b: c" yields "c", and a trailing colon yields an
                 // empty string.
-                return Convert.ToString(s[s.Length - 1]).Trim();
+                return s[s.Length - 1].Trim();
             }
             else
             {

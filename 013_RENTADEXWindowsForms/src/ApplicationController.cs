@@ -659,7 +659,7 @@ namespace RENTADEX.Windows.Forms
 			}
 
 			// Interval of 5000 ms drives CheckAndCleanRunningProcesses on a thread pool thread.
-			timer = new System.Timers.Timer(Convert.ToDouble(5000));
+			timer = new System.Timers.Timer(5000);
 
 			timer.Elapsed += new ElapsedEventHandler(UpdateRunningProcesses);
 			timer.Start();

@@ -513,8 +513,8 @@ namespace RENTADEX.Windows.Forms
                 // A bare file name with no slash or backslash is resolved against the startup
                 // folder, so "MainForm.xml" becomes StartupPath\MainForm.xml. Any name containing
                 // a separator is passed to Load unchanged.
-                if ((configurationFile.IndexOf(Convert.ToChar(@"\"))) < 0
-                    && (configurationFile.IndexOf(Convert.ToChar(@"/"))) < 0)
+                if ((configurationFile.IndexOf('\\')) < 0
+                    && (configurationFile.IndexOf('/')) < 0)
                 {
                     configurationFile = Application.StartupPath + @"\" + configurationFile;
                 }

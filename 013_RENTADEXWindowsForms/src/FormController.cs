@@ -93,7 +93,7 @@ namespace RENTADEX.Windows.Forms
 
             if (FormController.OpenForms.ContainsKey(key))
             {
-                form = (Form)FormController.OpenForms[key];
+                form = FormController.OpenForms[key];
 
                 try
                 {

@@ -232,7 +232,7 @@ namespace LANTARIAReadinessCheck
                 WebProxy proxy = new WebProxy(proxyAddress, port)
                 {
                     Credentials = !useProxyAuthentication
-                        ? (ICredentials)CredentialCache.DefaultCredentials
+                        ? CredentialCache.DefaultCredentials
                         : new NetworkCredential(proxyUserName, proxyPwd),
                     BypassProxyOnLocal = false
                 };

@@ -198,7 +198,7 @@ namespace SelraRel
 
                     }
 
-                    catch (Exception ex) { AppEventLog.LogErrorMessage(Convert.ToString(ex.ToString())); }
+                    catch (Exception ex) { AppEventLog.LogErrorMessage(ex.ToString()); }
                 }
         }
         /// <summary>
@@ -221,13 +221,13 @@ namespace SelraRel
                 else
                 {
                     AppEventLog.LogErrorMessage(Convert.ToString(httpResponse.StatusCode));
-                    AppEventLog.LogErrorMessage(Convert.ToString(httpResponse.StatusDescription));
+                    AppEventLog.LogErrorMessage(httpResponse.StatusDescription);
                 }
             }        
                         
             AppEventLog.LogErrorMessage(Convert.ToString(ex.Status));
             AppEventLog.LogErrorMessage(Convert.ToString(ex.InnerException));
-            AppEventLog.LogErrorMessage(Convert.ToString(ex.Message));
+            AppEventLog.LogErrorMessage(ex.Message);
         }
         /// <summary>
         /// Records the current device and group IDs, with empty strings for nulls.

@@ -104,7 +104,7 @@ namespace ObtaTo.Classes
 
                 // CopyArray keeps any entries already present and resizes to exactly the number of
                 // Adapter elements in this file.
-                NewNetworkAdapter = (ObtaTo.Classes.BGUtility.StructAdapter[])Utils.CopyArray((Array)NewNetworkAdapter, new StructAdapter[xCount + 1]);
+                NewNetworkAdapter = (ObtaTo.Classes.BGUtility.StructAdapter[])Utils.CopyArray(NewNetworkAdapter, new StructAdapter[xCount + 1]);
 
                 for (int xIndex = 0, xIndexLoopTo = xCount;
                         xIndex <= xIndexLoopTo; xIndex++)
@@ -869,7 +869,7 @@ namespace ObtaTo.Classes
 
                     // The array grows by one and keeps earlier entries. IndexCertif always equals
                     // the number of recorded certificates.
-                    ListeCertificat = (ObtaTo.Classes.BGUtility.StructCertif[])Utils.CopyArray((Array)ListeCertificat, new StructCertif[IndexCertif + 1]);
+                    ListeCertificat = (ObtaTo.Classes.BGUtility.StructCertif[])Utils.CopyArray(ListeCertificat, new StructCertif[IndexCertif + 1]);
                     ListeCertificat[IndexCertif].TypeEmetteur = TypeEmetteur;
                     ListeCertificat[IndexCertif].Emetteur = Emetteur;
                     ListeCertificat[IndexCertif].DealerId = IdAffaire;
@@ -977,7 +977,7 @@ namespace ObtaTo.Classes
                 // is the same as '||'.
                 if (PNPDevID.Contains("PCI\\") | PNPDevID.Contains("PCMCIA\\") | PNPDevID.Contains("USB\\"))
                 {
-                    DetectedNetworkAdapter = (ObtaTo.Classes.BGUtility.CarteReseau[])Utils.CopyArray((Array)DetectedNetworkAdapter, new CarteReseau[i + 1]);
+                    DetectedNetworkAdapter = (ObtaTo.Classes.BGUtility.CarteReseau[])Utils.CopyArray(DetectedNetworkAdapter, new CarteReseau[i + 1]);
                     DetectedNetworkAdapter[i].description = Adapter.description.ToString();
                     DetectedNetworkAdapter[i].PNPDeviceID = Adapter.PNPDeviceID.ToString();
                     DetectedNetworkAdapter[i].MACaddress = Adapter.MACaddress.ToString();
@@ -1059,7 +1059,7 @@ namespace ObtaTo.Classes
                         // The adapter stays unknown unless its PnpInstanceID equals one of the
                         // adapters from ListAdapter, so ListAdapter must run first.
                         NetType = cUnknownNetwork;
-                        for (i = 0, loopTo = (DetectedNetworkAdapter == null ? 0 : (int)DetectedNetworkAdapter.Length) - 1; i <= loopTo; i++)
+                        for (i = 0, loopTo = (DetectedNetworkAdapter == null ? 0 : DetectedNetworkAdapter.Length) - 1; i <= loopTo; i++)
                         {
                             if (Operators.ConditionalCompareObjectEqual(DetectedNetworkAdapter[i].PNPDeviceID, r, false))
                             {
@@ -1215,7 +1215,7 @@ namespace ObtaTo.Classes
                 EventLogger.WriteEvent_Error(e.Message);
             }
 
-            return Convert.ToString(value);
+            return value;
         }
 
         public void ReturnIPConfig(ref ObtaTo.Classes.BGUtility.IPConfig StructIPConfig)

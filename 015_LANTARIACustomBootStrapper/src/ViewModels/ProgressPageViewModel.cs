@@ -59,7 +59,7 @@ namespace LANTARIACustomBootStrapper.ViewModels
                 RegistryValueKind.DWord);
 
                 regOp.SetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\RENTADEX\\" + "\\NextGenDMClient\\CultureInfo\\culture_Name",
-                Convert.ToString(CultureInfo.CurrentCulture.Name),
+                CultureInfo.CurrentCulture.Name,
                 RegistryValueKind.String);
 
                 regOp.SetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\RENTADEX\\" + "\\STA\\culture_ID",
@@ -67,7 +67,7 @@ namespace LANTARIACustomBootStrapper.ViewModels
                 RegistryValueKind.DWord);
 
                 regOp.SetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\RENTADEX\\" + "\\STA\\culture_Name",
-                Convert.ToString(CultureInfo.CurrentCulture.Name),
+                CultureInfo.CurrentCulture.Name,
                 RegistryValueKind.String);
 
             }

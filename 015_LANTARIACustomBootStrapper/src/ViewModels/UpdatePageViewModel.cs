@@ -130,7 +130,7 @@ namespace LANTARIACustomBootStrapper.ViewModels
             RegistryValueKind.DWord);
 
             registryoperation.SetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\RENTADEX\\" + "\\NextGenDMClient\\CultureInfo\\culture_Name",
-                Convert.ToString(this.RootViewModel.AddCulture.Name),
+                this.RootViewModel.AddCulture.Name,
                 RegistryValueKind.String);
         }
 
