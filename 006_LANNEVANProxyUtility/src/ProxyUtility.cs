@@ -256,8 +256,6 @@ namespace LANNEVAN.ProxyUtility
 				{
 					request.Method = "GET";
 					request.Proxy = data.Proxy;
-					// Reading this property has no effect on the request.
-					string proxyAddress = data.GetProxyAddress;
 					((HttpWebRequest)request).ClientCertificates = data.Certificates;
 					WebResponse response = request.GetResponse();
 					if (response.GetType() == typeof(HttpWebResponse) && ((HttpWebResponse)response).StatusCode == HttpStatusCode.OK)

@@ -170,8 +170,7 @@ namespace NextGenDMClientWebSvc
             // succeeds.
             list.options = Marshal.AllocCoTaskMem(optionSize);
 
-            var intPtr = list.options;
-            Marshal.StructureToPtr(option, intPtr, false);
+            Marshal.StructureToPtr(option, list.options, false);
 
             if (NativeMethods.InternetQueryOption(IntPtr.Zero, NativeMethods.InternetQueryOptionEnum.
                 INTERNET_OPTION_PER_CONNECTION_OPTION, ref list, ref size))

@@ -544,7 +544,7 @@ namespace NextGenDMClientWebSvc
             // uploading. For example, with a limit of 3, a job with counter 3 that is not yet
             // executed stays live, and counter 4 expires it.
             if (downloadJob.JobCounter <= AppSettingsBase.ActiveJobCounter
-                && ((int)downloadJob.SubClientTypeDest != 0
+                && (downloadJob.SubClientTypeDest != enumSubClientType._eNone
                 || downloadJob.JobExecutionStatus == enumJobExecutionStatus._eNone
                 || downloadJob.JobExecutionStatus == enumJobExecutionStatus._eUploadStarted))
             {
@@ -674,7 +674,7 @@ namespace NextGenDMClientWebSvc
                 if (HasJobExpired(downloadJob))
                     return false;
 
-                if (downloadJob.JobExecutionStatus == enumJobExecutionStatus._eNone && downloadJob.SubClientTypeSrc == enumSubClientType._eDMPackAgent && (int)downloadJob.SubClientTypeDest == 0)
+                if (downloadJob.JobExecutionStatus == enumJobExecutionStatus._eNone && downloadJob.SubClientTypeSrc == enumSubClientType._eDMPackAgent && downloadJob.SubClientTypeDest == enumSubClientType._eNone)
                 {
                     var packageAgentLocation = AppSettingsBase.PackageAgentFileLocation;
                     if (File.Exists(packageAgentLocation))
@@ -1212,7 +1212,7 @@ namespace NextGenDMClientWebSvc
                     // Files of a standard loader job with no destination are deleted outright
                     // (deleteNow true) instead of being moved to the archive.
                     if (downloadJob.SubClientTypeSrc == enumSubClientType._eRTLoaderStd &&
-                        (int)downloadJob.SubClientTypeDest == 0)
+                        downloadJob.SubClientTypeDest == enumSubClientType._eNone)
                     {
                         ArchiveJob(downloadJob.OriginalSrcPath, downloadJob.FileName, true);
                         if (!downloadJob.OriginalSrcPath.Equals(downloadJob.FullPath))
@@ -1220,7 +1220,7 @@ namespace NextGenDMClientWebSvc
                             ArchiveJob(downloadJob.FullPath, downloadJob.FileName, true);
                         }
                     }
-                    else if (downloadJob.SubClientTypeSrc == enumSubClientType._eDMPackAgent && (int)downloadJob.SubClientTypeDest == 0 && downloadJob.JobId.Trim() != "100000")
+                    else if (downloadJob.SubClientTypeSrc == enumSubClientType._eDMPackAgent && downloadJob.SubClientTypeDest == enumSubClientType._eNone && downloadJob.JobId.Trim() != "100000")
                     {
                         ArchiveJob(downloadJob.FullPath, downloadJob.FileName, false);
                     }
@@ -1313,7 +1313,7 @@ namespace NextGenDMClientWebSvc
                     foreach (var downloadJob in
                         DownloadedJobs.Where(downloadJob => downloadJob.ActiveJob).Where(downloadJob => !HasJobExpired(downloadJob)))
                     {
-                        if (downloadJob.SubClientTypeSrc == subClientTypeSource && (int) downloadJob.SubClientTypeDest == 0
+                        if (downloadJob.SubClientTypeSrc == subClientTypeSource && downloadJob.SubClientTypeDest == enumSubClientType._eNone
                             || downloadJob.SubClientTypeSrc != subClientTypeSource &&
                             downloadJob.SubClientTypeDest == subClientTypeSource)
                         {
@@ -1352,7 +1352,7 @@ namespace NextGenDMClientWebSvc
                         if (downloadJob.ActiveJob)
                         {
                             if (downloadJob.JobCounter > AppSettingsBase.ActiveJobCounter ||
-                                (int) downloadJob.SubClientTypeDest == 0)
+                                downloadJob.SubClientTypeDest == enumSubClientType._eNone)
                             {
                                 WriteLog(
                                     string.Format(

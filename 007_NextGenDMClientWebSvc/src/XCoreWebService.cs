@@ -38,7 +38,7 @@ namespace NextGenDMClientWebSvc
         {
             SetSecurity();
 
-            var binding1 = WebSvcBindingHelper.GetBinding(serviceCall);
+            WebSvcBindingHelper.GetBinding(serviceCall);
         }
 
         #endregion
@@ -90,7 +90,6 @@ namespace NextGenDMClientWebSvc
                 bool success = false;
                 try
                 {
-                    var prop = State;
                     // Close on a faulted channel throws, so that case is aborted instead, which
                     // drops the channel without the closing handshake.
                     if (State != CommunicationState.Faulted)

@@ -1461,19 +1461,18 @@ namespace Rentadex.PackageAgent
                         DateTime onceendDateTime = System.Convert.ToDateTime(endMonth + " " + endDay, CultureInfo.InvariantCulture);
                         var onceTrigger = new TaskScheduler.RunOnceTrigger(onceDateTime);
                         onceTrigger.DurationMinutes = System.Convert.ToInt32(dateMinutes) + System.Convert.ToInt32(dateHour) * 60;
-                        var onceRepTrigger = onceTrigger;
                         if (repeatUnit == "MINUTES")
                         {
-                            onceRepTrigger.IntervalMinutes = System.Convert.ToInt32(repeatInterval);
+                            onceTrigger.IntervalMinutes = System.Convert.ToInt32(repeatInterval);
                         }
                         else
                         {
-                            onceRepTrigger.IntervalMinutes = System.Convert.ToInt32(repeatInterval) * 60;
+                            onceTrigger.IntervalMinutes = System.Convert.ToInt32(repeatInterval) * 60;
                         }
-                        onceRepTrigger.BeginDate = onceDateTime;
-                        onceRepTrigger.EndDate = onceendDateTime;
-                        onceRepTrigger.StartHour = (short)onceDateTime.Hour;
-                        onceRepTrigger.StartMinute = (short)onceDateTime.Minute;
+                        onceTrigger.BeginDate = onceDateTime;
+                        onceTrigger.EndDate = onceendDateTime;
+                        onceTrigger.StartHour = (short)onceDateTime.Hour;
+                        onceTrigger.StartMinute = (short)onceDateTime.Minute;
                         task.Triggers.Add(onceTrigger);
                         break;
 
@@ -1599,7 +1598,6 @@ namespace Rentadex.PackageAgent
             try
             {
                 Assembly executingAssembly = Assembly.GetExecutingAssembly();
-                var resources = executingAssembly.GetManifestResourceNames();
                 string appName = executingAssembly.GetName().Name;
                 // The resource is looked up as "<assembly name>.Cmds.<fileName>". A missing
                 // resource or a read error returns an empty string.

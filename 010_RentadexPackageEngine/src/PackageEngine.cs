@@ -1681,12 +1681,11 @@ namespace Rentadex.PackageEngine
                     return 0;
                 }
 
-                var sessionId = CurrentSessionId;
                 uint resultValue = 0;
 
                 //send message to active current logged in user window screen
                 SafeNativeMethods.WTSSendMessage(WTS_CURRENT_SERVER_HANDLE,
-                                        sessionId, title, (uint)(title.Length * 2)
+                                        CurrentSessionId, title, (uint)(title.Length * 2)
                                         , messsage, (uint)(messsage.Length * 2), type, secondsToWait, ref resultValue, 1);
 
                 return resultValue;

@@ -946,7 +946,6 @@ namespace RENTADEX.Windows.Forms
         public virtual UserControl GetUserControl(string builtInUserControlName)
         {
             Assembly a = Assembly.GetEntryAssembly();
-            a.GetType();
             // The name must be a full type name, including namespace, of a type in the entry
             // assembly. CreateInstance returns null when no such type exists, and the cast throws
             // for a type that is not a UserControl.

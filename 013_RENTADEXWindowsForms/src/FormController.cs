@@ -125,7 +125,6 @@ namespace RENTADEX.Windows.Forms
             if (formStartInfo.FormType == FormType.BuiltIn)
             {
                 Assembly a = Assembly.GetEntryAssembly();
-                a.GetType();
                 // The built-in form name must be a full type name of a type in the entry assembly.
                 form = (Form)a.CreateInstance(formStartInfo.BuiltInFormName);
                 form.AutoSize = false;

@@ -370,18 +370,16 @@ namespace NextGenDMClientWebSvc.Download
         /// </summary>
         private void downloadManager_OnDownloadFailed(object sender, DownloadEventArgs args)
         {
-            var localEventArgs = args;
-
             try
             {
                 LantariaSvcLog.LogWarning("Download Failed, download URL " + _currentUrl);
-                LantariaSvcLog.LogInfo(string.Format("Download Type: {0}, Download Retry: {1}", localEventArgs.DownloadType, localEventArgs.DownloadRetry));
+                LantariaSvcLog.LogInfo(string.Format("Download Type: {0}, Download Retry: {1}", args.DownloadType, args.DownloadRetry));
                 //check if the package still exist
                 long fileSizeCheck;
 
                 // The BITS branch does not compare DownloadUrl with _currentUrl, unlike the web
                 // branch below.
-                if (localEventArgs.DownloadType == DownloadType.BITS && localEventArgs.DownloadRetry)
+                if (args.DownloadType == DownloadType.BITS && args.DownloadRetry)
                 {
                     if (IsUrlReachable(out fileSizeCheck))
                     {
@@ -393,13 +391,13 @@ namespace NextGenDMClientWebSvc.Download
                     {
                         // This branch clears SyncProcessing and DownloadJobId, like the
                         // other failure paths.
-                        RaiseOnDownloadFailed(localEventArgs);
+                        RaiseOnDownloadFailed(args);
                         SyncProcessing = false;
                         DownloadJobId = 0;
                     }
                 }
-                else if (localEventArgs.DownloadType == DownloadType.Web && localEventArgs.DownloadUrl == _currentUrl &&
-                         localEventArgs.DownloadRetry)
+                else if (args.DownloadType == DownloadType.Web && args.DownloadUrl == _currentUrl &&
+                         args.DownloadRetry)
                 {
                     if (IsUrlReachable(out fileSizeCheck))
                     {
@@ -409,14 +407,14 @@ namespace NextGenDMClientWebSvc.Download
                     }
                     else
                     {
-                        RaiseOnDownloadFailed(localEventArgs);
+                        RaiseOnDownloadFailed(args);
                         SyncProcessing = false;
                         DownloadJobId = 0;
                     }
                 }
                 else
                 {
-                    RaiseOnDownloadFailed(localEventArgs);
+                    RaiseOnDownloadFailed(args);
                     SyncProcessing = false;
                     DownloadJobId = 0;
                 }
@@ -424,7 +422,7 @@ namespace NextGenDMClientWebSvc.Download
             catch (Exception ex)
             {
                 LantariaSvcLog.LogError(ex.ToString());
-                RaiseOnDownloadFailed(localEventArgs);
+                RaiseOnDownloadFailed(args);
                 SyncProcessing = false;
                 DownloadJobId = 0;
                 // State is reset and subscribers are told before the exception is rethrown to

@@ -227,7 +227,7 @@ namespace ObtaTo.Classes
                 var getWmiInfoAsync = Observable.ToAsync<string, string, string>(GetWmiInfoByLocation);
                 // The subscription handle is not kept, so the update cannot be cancelled once
                 // started.
-                IDisposable disposable = getWmiInfoAsync(location, name)
+                getWmiInfoAsync(location, name)
                                         .ObserveOn(ctrl)
                                         .Subscribe(x =>
                                         {
@@ -249,7 +249,7 @@ namespace ObtaTo.Classes
             try
             {
                 var getBluetoothVersionAsync = Observable.ToAsync<string>(GetBluetoothVersion);
-                IDisposable disposable = getBluetoothVersionAsync()
+                getBluetoothVersionAsync()
                                         .ObserveOn(ctrl)
                                         .Subscribe(x =>
                                         {
@@ -1108,7 +1108,6 @@ namespace ObtaTo.Classes
             foreach (dynamic Adapter in (IEnumerable)colAdapters)
             {
                 i = TestIfKnownVidPid(Convert.ToString((object)Adapter.PNPDeviceID));
-                Convert.ToString((object)Adapter.NetConnectionID);
                 if (Convert.ToString((object)Adapter.MACaddress) != "")
                 {
                     switch (i)
