@@ -105,6 +105,9 @@ namespace ObtaTo
             BindGrid();
         }
 
+        /// <summary>The archive folder that the list is read from and the run button moves out of.</summary>
+        private static string ArchiveLocation => !string.IsNullOrEmpty(AppSettings.ArchieveLocation) ? AppSettings.ArchieveLocation : @"C:\SPXDSClient\ArchiveFiles";
+
         private void BindGrid()
         {
             try
@@ -114,9 +117,8 @@ namespace ObtaTo
                 XElement jobXml = null;
                 var jobs = new List<Job>();
                 var clientListJob = !string.IsNullOrEmpty(AppSettings.ClientListJob) ? AppSettings.ClientListJob : @"C:\SPXDSClient\Data\ClientList.jobs";
-                var winDownloadPathFolder = !string.IsNullOrEmpty(AppSettings.ArchieveLocation) ? AppSettings.ArchieveLocation : @"C:\SPXDSClient\ArchiveFiles";
 
-                var archiveFiles = new DirectoryInfo(winDownloadPathFolder);
+                var archiveFiles = new DirectoryInfo(ArchiveLocation);
                 // Without the job list, packages are still listed but their status stays empty.
                 if (File.Exists(clientListJob))
                 {
@@ -200,8 +202,7 @@ namespace ObtaTo
                     {
                         // The folder is moved before the service is called, so the reverse move in
                         // the catch below has something to undo.
-                        var archiveLocation = !string.IsNullOrEmpty(AppSettings.ArchieveLocation) ? AppSettings.ArchieveLocation : @"C:\SPXDSClient\ArchiveFiles";
-                        Directory.Move(Path.Combine(archiveLocation, job.Jobid), Path.Combine(AppSettings.PublicDownloadLocation, job.Jobid));
+                        Directory.Move(Path.Combine(ArchiveLocation, job.Jobid), Path.Combine(AppSettings.PublicDownloadLocation, job.Jobid));
 
                         try
                         {
@@ -212,7 +213,7 @@ namespace ObtaTo
                             EventLogger.WriteEvent_Error("Error while updating status", exception);
                             // Moves the folder back to the archive when the service cannot be
                             // told, so the package stays listed for another try.
-                            Directory.Move(Path.Combine(AppSettings.PublicDownloadLocation, job.Jobid), Path.Combine(archiveLocation, job.Jobid));
+                            Directory.Move(Path.Combine(AppSettings.PublicDownloadLocation, job.Jobid), Path.Combine(ArchiveLocation, job.Jobid));
                         }
 
                         // Rebinding drops a package that moved out of the archive and shows it
