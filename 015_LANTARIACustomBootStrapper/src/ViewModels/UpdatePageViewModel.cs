@@ -9,6 +9,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Input;
 using System.Xml.Linq;
+using LANNEVAN.ProxyUtility;
 using LANTARIAControls.Helpers;
 using LANTARIACustomBootStrapper.Classes;
 using LANTARIACustomBootStrapper.Enums;
@@ -275,16 +276,19 @@ namespace LANTARIACustomBootStrapper.ViewModels
                             else
                             {
                                 Bootstrapper.Engine.Log(LogLevel.Standard, "New Version is available, New Version: " + update.Version?.ToString());
-                                if (!Directory.Exists("C:/Temp"))
+                                // A new folder of the user's own temporary folder, which no other user can write to.
+                                string updateFolder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+                                string updateFile = Path.Combine(updateFolder, "LANTARIAClientBootStrapper.exe");
+                                if (!Directory.Exists(updateFolder))
                                 {
-                                    Directory.CreateDirectory("C:/Temp");
+                                    Directory.CreateDirectory(updateFolder);
                                 }
-                                if (File.Exists("C:/Temp/LANTARIAClientBootStrapper.exe"))
+                                if (File.Exists(updateFile))
                                 {
-                                    File.Delete("C:/Temp/LANTARIAClientBootStrapper.exe");
+                                    File.Delete(updateFile);
                                 }
                                 bool fileDownloaded = false;
-                                Bootstrapper.Engine.Log(LogLevel.Standard, string.Format("Local File Path:{0},Update URL:{1}", "C:/Temp/LANTARIAClientBootStrapper.exe", update.Url));
+                                Bootstrapper.Engine.Log(LogLevel.Standard, string.Format("Local File Path:{0},Update URL:{1}", updateFile, update.Url));
                                 using (System.Net.WebClient webClient = new System.Net.WebClient())
                                 {
                                     webClient.Proxy = ProxyHelper.SetProxy(url);
@@ -301,16 +305,22 @@ namespace LANTARIACustomBootStrapper.ViewModels
                                     {
                                         fileDownloaded = true;
                                     };
-                                    webClient.DownloadFileAsync(new Uri( update.Url), "C:/Temp/LANTARIAClientBootStrapper.exe");
+                                    webClient.DownloadFileAsync(new Uri( update.Url), updateFile);
                                 }
                                 while (!fileDownloaded)
                                 {
                                     Thread.Sleep(TimeSpan.FromSeconds(1));
                                 }
                                 Bootstrapper.Engine.Log(LogLevel.Standard, string.Format("File is Downloaded"));
+                                // Only an installer signed by the publisher is started; else the update fails (below).
+                                Tuple<bool, string> certificateCheck = Global.VerifyCertificate(updateFile);
+                                if (!certificateCheck.Item1)
+                                {
+                                    throw new InvalidOperationException(certificateCheck.Item2);
+                                }
                                 var si = new System.Diagnostics.ProcessStartInfo
                                 {
-                                    FileName = "C:/Temp/LANTARIAClientBootStrapper.exe",
+                                    FileName = updateFile,
                                     CreateNoWindow = false,
                                     ErrorDialog = true,
                                     WindowStyle = System.Diagnostics.ProcessWindowStyle.Normal
