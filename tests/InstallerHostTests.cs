@@ -83,6 +83,9 @@ namespace DeviceManagement.Tests
                 client.SetValue(@"hklm\Software\DeviceManagementTests\Installer\Culture", "de-DE", RegistryValueKind.String);
                 Assert.Equal("de-DE", client.GetValue(@"localmachine\Software\DeviceManagementTests\Installer\Culture"));
                 client.DeleteRegistry(@"Software\DeviceManagementTests\Installer");
+
+                // A value that can't be written is reported to the caller.
+                Assert.Throws<FaultException>(() => client.SetValue("Culture", "en-US", RegistryValueKind.String));
             }
         }
     }

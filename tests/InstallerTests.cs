@@ -83,9 +83,8 @@ namespace DeviceManagement.Tests
 
         /// <summary>
         /// The silent upgrade's checks (WixBootstrapper.Run) through the installer's registry host: the installed
-        /// version, a program that needs a PAK, the stored PAK, which the readiness stand-in refuses. (The refusal's
-        /// code is written as an int of kind String, which Mono's registry refuses: only its verification code is
-        /// stored here.)
+        /// version, a program that needs a PAK, the stored PAK, which the readiness stand-in refuses; the refusal's code
+        /// and verification code are stored.
         /// </summary>
         [Fact]
         public void SilentUpgradeChecksReadTheClientThroughTheHostAndTheStoredPakIsRefused()
@@ -97,6 +96,7 @@ namespace DeviceManagement.Tests
                 registry.SetValue(AppSettings.LantariaRegistryRootLM + "\\OEProgramGUID", "aa06be90-7571-48e1-8012-11e8ca167d3d");
                 registry.SetValue(AppSettings.ReadinessRegistryRootLM + "\\PAK", Pak);
                 registry.SetValue(AppSettings.ReadinessRegistryRootLM + "\\VerificationCode", "earlier");
+                registry.SetValue(AppSettings.ReadinessRegistryRootLM + "\\PAK_status", "0");
                 var validator = new ReadinessCheckValidator();
 
                 Assert.Equal(new Version(2, 1, 0, 5), validator.GetLantariaVersion());
@@ -110,6 +110,7 @@ namespace DeviceManagement.Tests
                     Assert.False(validator.ValidateRegistryPak(Pak));
                 }
                 Assert.Equal("", registry.GetValue(AppSettings.ReadinessRegistryRootLM + "\\VerificationCode"));
+                Assert.Equal("6", registry.GetValue(AppSettings.ReadinessRegistryRootLM + "\\PAK_status"));
 
                 registry.SetValue(AppSettings.LantariaRegistryRootLM + "\\OEProgramGUID", Guid.NewGuid().ToString());
                 registry.SetValue(AppSettings.ReadinessRegistryRootLM + "\\PAK", "");

@@ -168,6 +168,8 @@ namespace LANTARIAInstallerHost
             catch (Exception ex)
             {
                 EventLog.WriteEntry(Program.eventLogSource, ex.ToString(), EventLogEntryType.Error);
+                // The caller gets the failure as a fault, not a write that did not happen.
+                throw;
             }
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.ServiceModel.Channels;
 using System.Threading;
@@ -133,7 +134,7 @@ namespace LANTARIAControls.Helpers
 
             var registryService = new RegistryServiceHelper();
             // The error code is stored as its integer value written as a string.
-            registryService.SetValue(AppSettings.ReadinessRegistryRootLM + "\\PAK_status", (int)readinessCheckStatus.ReadinessCheckClientErrorCode, RegistryValueKind.String);
+            registryService.SetValue(AppSettings.ReadinessRegistryRootLM + "\\PAK_status", ((int)readinessCheckStatus.ReadinessCheckClientErrorCode).ToString(CultureInfo.InvariantCulture), RegistryValueKind.String);
             registryService.SetValue(AppSettings.ReadinessRegistryRootLM + "\\VerificationCode", readinessCheckStatus.VerificationCode, RegistryValueKind.String);
 
             // Checks for Normal Status Submission
