@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Threading;
 using LANNEVAN.ProxyUtility;
 using Microsoft.Win32;
@@ -91,6 +92,27 @@ namespace DeviceManagement.Tests
                 Assert.False(StoredJobs.Single().ActiveJob);
                 Assert.False(File.Exists(Path.Combine(AppSettingsBase.PublicDownloadLocation, "1", "Tools.pak")));
                 Assert.Equal(Package, File.ReadAllBytes(Path.Combine(AppSettingsBase.ArchieveLocation, "1", "Tools.pak")));
+            }
+        }
+
+        /// <summary>
+        /// The server test of the configuration app, with a proxy given: its requests go through that proxy with its
+        /// credentials. (Mono sends requests to loopback past any proxy, so the proxy is looked at for another host.)
+        /// </summary>
+        [Fact]
+        public void ServerTestIsSetToGoThroughTheGivenProxy()
+        {
+            IWebProxy systemProxy = WebRequest.DefaultWebProxy;
+            try
+            {
+                var proxy = new Uri("http://127.0.0.1:18399/");
+                WebSvcConfigHelper.TestRentadexDmServer("http://localhost:18398/GeneralWCFService.svc/ws", 1, true, "proxyuser", "secret", true, proxy);
+                Assert.Equal(proxy, WebRequest.DefaultWebProxy.GetProxy(new Uri("http://managementserver.example/GeneralWCFService.svc/ws")));
+                Assert.Equal("proxyuser", ((NetworkCredential)WebRequest.DefaultWebProxy.Credentials).UserName);
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = systemProxy;
             }
         }
 

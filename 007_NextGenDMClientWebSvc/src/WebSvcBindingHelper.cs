@@ -274,7 +274,22 @@ namespace NextGenDMClientWebSvc
             }
 
 
-            SetWebProxyDefault(objWebSvcBinding, serviceCall);
+            if (useProxy)
+            {
+                // The given proxy, with the given credentials or the current user's, for every
+                // WebRequest, as SetWebProxyDefault does with the detected one.
+                WebRequest.DefaultWebProxy = new WebProxy(proxyUri)
+                {
+                    Credentials = useProxyAuthentication
+                        ? new NetworkCredential(proxyUserName, proxyPwd)
+                        : CredentialCache.DefaultCredentials
+                };
+                objWebSvcBinding.UseDefaultWebProxy = true;
+            }
+            else
+            {
+                SetWebProxyDefault(objWebSvcBinding, serviceCall);
+            }
 
             objWebSvcBinding.Security.Transport.Realm = string.Empty;
             objWebSvcBinding.Security.Message.ClientCredentialType = MessageCredentialType.UserName;
