@@ -78,6 +78,25 @@ namespace DeviceManagement.Tests
             Assert.EndsWith("Execute 'C:\\RentadexDsClient\\ExecuteFiles\\setup.msi' $false", engine.Task.TrimEnd());
         }
 
+        /// <summary>Mono's file-backed event log can't change its overflow policy: the engine's log records that and goes on.</summary>
+        [Fact]
+        public void EngineLogRecordsAFailedOverflowPolicyAndWritesOn()
+        {
+            var eventLog = Path.Combine(folder, "EventLog");
+            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + eventLog);
+            try
+            {
+                new EngineEventLog();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", null);
+            }
+            var entries = Directory.GetFiles(eventLog, "*.log", SearchOption.AllDirectories).Select(File.ReadAllText).ToList();
+            Assert.Contains(entries, entry => entry.Contains("NotSupportedException"));
+            Assert.Contains(entries, entry => entry.Contains("Ready"));
+        }
+
         [Fact]
         public void FileThatIsNoPackageDoesNotOpen()
         {

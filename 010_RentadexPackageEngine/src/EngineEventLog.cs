@@ -58,6 +58,8 @@ namespace Rentadex.PackageEngine
                     } while (ex != null);
                 }
                 _log = new EventLog(logname);
+                // Every entry written through _log carries this source.
+                _log.Source = appName;
                 try
                 {
                     // Oldest entries are overwritten once the log is full; a failure here is
@@ -69,8 +71,6 @@ namespace Rentadex.PackageEngine
                     _log.WriteEntry(ex.ToString());
                 }
 
-                // Every entry written through _log carries this source.
-                _log.Source = appName;
                 try
                 {
                     CreateOrDeleteEventSourceForPackage();
