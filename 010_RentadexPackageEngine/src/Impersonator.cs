@@ -92,8 +92,9 @@ namespace Rentadex.PackageEngine
                             if (SafeNativeMethods.DuplicateToken(token, (int)SafeNativeMethods.SECURITY_IMPERSONATION_LEVEL.SecurityImpersonation, ref _impersonationToken) != 0)
                             {
                                 // E.g. domain "CORP" and user "bob" give "CORP\bob", which is
-                                // matched against each hive's account name.
-                                var fullName = domainName + "\\" + userName;
+                                // matched against each hive's account name; with no domain, the
+                                // local account "MACHINE\bob".
+                                var fullName = (domainName ?? Environment.MachineName) + "\\" + userName;
                                 // The profile is loaded before impersonating, while the process
                                 // identity is still in effect.
                                 CheckLoadProfile(fullName, profileBehaviour);
