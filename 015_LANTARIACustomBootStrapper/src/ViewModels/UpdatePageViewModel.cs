@@ -279,14 +279,7 @@ namespace LANTARIACustomBootStrapper.ViewModels
                                 // A new folder of the user's own temporary folder, which no other user can write to.
                                 string updateFolder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
                                 string updateFile = Path.Combine(updateFolder, "LANTARIAClientBootStrapper.exe");
-                                if (!Directory.Exists(updateFolder))
-                                {
-                                    Directory.CreateDirectory(updateFolder);
-                                }
-                                if (File.Exists(updateFile))
-                                {
-                                    File.Delete(updateFile);
-                                }
+                                Directory.CreateDirectory(updateFolder);
                                 bool fileDownloaded = false;
                                 Bootstrapper.Engine.Log(LogLevel.Standard, string.Format("Local File Path:{0},Update URL:{1}", updateFile, update.Url));
                                 using (System.Net.WebClient webClient = new System.Net.WebClient())
